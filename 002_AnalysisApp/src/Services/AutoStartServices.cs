@@ -1,0 +1,68 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using Microsoft.Win32;
+using System.Windows.Forms;
+
+namespace AnalysisApp.Services
+{
+    /// <summary>
+    /// Adds, removes or checks the current-user Run entry that starts the program at sign-in.
+    /// </summary>
+    class AutoStartServices
+    {
+        private String RUN_LOCATION = @"Software\Microsoft\Windows\CurrentVersion\Run";
+        private String VALUE_NAME = "ProfitableTrading";
+
+        public void Disable()
+        {
+            try
+            {
+                // CreateSubKey opens the key, or creates it if it is absent, so the value lookup
+                // always has a key to read.
+                var key = Registry.CurrentUser.CreateSubKey(RUN_LOCATION);
+                if (key.GetValueNames().Contains(VALUE_NAME))
+                    key.DeleteValue(VALUE_NAME);
+            }
+            catch (Exception e)
+            {
+                MessageBox.Show("Nie udało się usuniąć programu z AutoStartu" + "\r\n\r\n" + e.Message);
+            }
+        }
+
+        public void Enable()
+        {
+            try
+            {
+                var executablePath = Process.GetCurrentProcess().MainModule.FileName;
+                // The Run entry points at PTS.exe in the application folder, not at the running
+                // module path read above.
+                string thisMoudle = AppDomain.CurrentDomain.BaseDirectory + "PTS.exe";
+                var key = Registry.CurrentUser.CreateSubKey(RUN_LOCATION);
+                key.SetValue(VALUE_NAME, thisMoudle);
+            }
+            catch (Exception e)
+            {
+                MessageBox.Show("Nie udało się dodać programu do AutoStartu" + "\r\n\r\n" + e.Message);
+            }
+        }
+
+        public bool Status()
+        {
+            try
+            {
+                var key = Registry.CurrentUser.CreateSubKey(RUN_LOCATION);
+                var value = (string)key.GetValue(VALUE_NAME);
+                // An entry that is missing or empty counts as disabled.
+                if (string.IsNullOrEmpty(value))
+                    return false;
+                return true;
+            }
+            catch
+            {
+                // Any registry failure is reported as disabled, with no message shown.
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TeamAnalysis.Client
+{
+  public class MessageModel
+  {
+    public string message { get; set; }
+  }
+}

@@ -52,13 +52,13 @@ namespace TeamAnalysis.Client
 
     public bool IsLogin(string cookies)
     {
-      if (string.IsNullOrEmpty(BaseClient.UserData.Cookies))  // nieprawidłowy cookies
+      if (string.IsNullOrEmpty(cookies))  // nieprawidłowy cookies
         return false;
 
       var client = new RestClient(BaseClient.UserData.Url + "/api/auth/islogin");
       client.Timeout = -1;
       var request = new RestRequest(Method.POST);
-      request.AddCookie(".AspNetCore.Identity.Application", BaseClient.UserData.Cookies);
+      request.AddCookie(".AspNetCore.Identity.Application", cookies);
       request.AddHeader("Content-Type", "application/json");
       var response = client.Execute(request);
       if (response.IsSuccessful)

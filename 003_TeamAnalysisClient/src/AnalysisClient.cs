@@ -33,6 +33,7 @@ namespace TeamAnalysis.Client
       {
         if (ReLogin())
         {
+          request.AddOrUpdateParameter(".AspNetCore.Identity.Application", UserData.Cookies, ParameterType.Cookie);
           Response = client.Execute(request);
           if (Response.IsSuccessful)
             return new RestSharp.Serialization.Json.JsonDeserializer().Deserialize<List<AnalyzeDto>>(Response);

@@ -89,9 +89,7 @@ namespace AnalysisApp.Repositories
                 MessageBox.Show("Nie udało się przypisać użytkownika do wybranych teamów");
                 return false;
             }
-            // The save is started without being awaited, so it can still be running when true is
-            // returned and its errors are not seen here.
-            context.SaveChangesAsync();
+            context.SaveChanges();
             currentTeam = GetAllTeams(context);
             return true;
         }

@@ -289,7 +289,7 @@ namespace AnalysisApp.Services
 
                 // Nothing copied means false, and no list file is written.
                 if (string.IsNullOrEmpty(content)) return false;
-                File.WriteAllText(Path.Combine(Program.DefaultPath, "TemplateTMP.txt"), content.Trim());
+                File.WriteAllText(Path.Combine(Main.DefaultPath, "TemplateTMP.txt"), content.Trim());
                 return true;
             }
             catch (Exception ex)

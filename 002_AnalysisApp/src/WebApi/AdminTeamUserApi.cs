@@ -1,4 +1,3 @@
-using AnalysisApp.Helper;
 using AnalysisApp.Models;
 using AnalysisApp.Services;
 using RestSharp;

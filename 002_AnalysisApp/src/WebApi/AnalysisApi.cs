@@ -1,4 +1,3 @@
-using AnalysisApp.Helper;
 using AnalysisApp.Services;
 using System;
 using System.Collections.Generic;

@@ -103,11 +103,12 @@ namespace AnalysisApp
       }
       catch (Exception ex)
       {
-        waveIn?.Dispose();
+        // Not disposed: after a failed start its Dispose calls the device API (winmm) again.
         waveIn = null;
         writer?.Dispose();
         writer = null;
         File.Delete(WavPath);
+        analize.AudioFile = null;
         MessageBox.Show("Nie udało się rozpocząć nagrywania.\r\n" + ex.Message, "Nagrywanie", MessageBoxButtons.OK, MessageBoxIcon.Warning);
       }
     }

@@ -17,7 +17,6 @@ namespace AnalysisApp
   /// </summary>
   public class SettingsForm : Form
   {
-    private readonly AppDbContext _context = new AppDbContext();
     private readonly AutoStartServices autoStart = new AutoStartServices();
     private readonly List<ListServers> servers = ListServers.GetListServers();
     /// <summary>
@@ -106,8 +105,9 @@ namespace AnalysisApp
       {
         for (int i = 0; i < teams.Count; i++)
           teams[i].ShowOnDesktop = clbTeams.GetItemChecked(i);
-        if (!TeamRepositories.Save(_context, teams))
-          return false;
+        using (var context = new AppDbContext())
+          if (!TeamRepositories.Save(context, teams))
+            return false;
       }
 
       TeamAnalysis.Client.BaseClient.SetUrl(Program.Url);
@@ -163,13 +163,6 @@ namespace AnalysisApp
       using (var form = new TeamsForm())
         form.ShowDialog();
       LoadTeams();
-    }
-
-    protected override void Dispose(bool disposing)
-    {
-      if (disposing)
-        _context.Dispose();
-      base.Dispose(disposing);
     }
 
     private void InitializeComponent()

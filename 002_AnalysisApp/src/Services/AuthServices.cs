@@ -35,10 +35,14 @@ namespace AnalysisApp.Services
             // have been used to store it; a different passphrase cannot recover it.
             var Password = AesEncryption.DecryptWithPassword(SettingsServices.Settings.Hash, "AES_PASSWORD_PLACEHOLDER");
 
+            // Through AuthApi, so the renewed session is saved and sent by the program's own calls too.
             var authApi = new AuthApi();
-            var result = authClient.LogIn(UserName, Password);
+            var result = authApi.LogIn(new UserModel { Username = UserName, Password = Password });
             if (result)
+            {
+                BaseClient.SetParameters(UserName, Password, SettingsServices.Settings.Cookies);
                 return true;
+            }
 
             // The saved credentials were rejected, so the dialog decides the result.
             var logInForm = new LogInForm();

@@ -1,0 +1,319 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using AnalysisApp.Entities;
+using AnalysisApp.Models;
+using AnalysisApp.Services;
+using AnalysisApp.Views;
+using AnalysisApp.WebApi;
+using NAudio.Wave;
+using Newtonsoft.Json;
+using TeamAnalysis.Models;
+using Xunit;
+using Mt4 = Analysis.mt4.Program;
+
+namespace AnalysisApp.Tests
+{
+    /// <summary>
+    /// The jobs of PTS.exe through its own classes as Program joins them, against the server
+    /// stand-in (PTS_TEST_URL), in the ApplicationData of the test run (XDG_CONFIG_HOME).
+    /// </summary>
+    public class PtsJobTests
+    {
+        const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+        static string Temp(string ext) => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ext);
+
+        static string Jpg()
+        {
+            var path = Temp(".jpg");
+            using (var image = new Bitmap(40, 30))
+                image.Save(path, ImageFormat.Jpeg);
+            return path;
+        }
+
+        static object Field(object o, string name) => o.GetType().GetField(name, Private).GetValue(o);
+
+        static void RunMain(params string[] args) =>
+            typeof(Program).GetMethod("Main", Private).Invoke(null, new object[] { args });
+
+        /// <summary>
+        /// Runs call, closing every modal window it opens; returns their type names.
+        /// </summary>
+        static List<string> Dialogs(Action call, Action<Form> answer = null)
+        {
+            var opened = new List<string>();
+            Pts.Answering(call, f => { opened.Add(f.GetType().Name); answer?.Invoke(f); });
+            return opened;
+        }
+
+        /// <summary>
+        /// An analysis as AnalyzeRepositories stores it.
+        /// </summary>
+        static Analyze Local(AnalyzeDto a) => new Analyze
+        {
+            AnalyzeId = a.Id, Nick = a.Nick, CloudTeamId = a.TeamId, Symbol = a.Symbol, Period = a.Period, CreateDate = a.CreateDate,
+            TemplateFileName = a.TemplateFileName, ImageFileName = a.ImageFileName, AudioFileName = a.AudioFileName, Note = a.Note, Status = a.Status
+        };
+
+        static string Mt4Folder() => Directory.CreateDirectory(Path.Combine(Temp(""), "templates")).Parent.FullName;
+
+        [Fact]
+        public void LogIn_saves_the_session_which_CheckIfLoggedIn_reuses_or_renews_without_a_dialog()
+        {
+            Pts.LogIn("alice");
+            var file = Path.Combine(Main.DefaultPath, "settings.json");
+            File.Delete(file);
+            using (var form = new LogInForm())
+            {
+                form.tbLogin.Text = "bob";
+                form.tbPassword.Text = "wrong";
+                Assert.Equal("Nieprawidłowy login lub hasło", form.LogIn());
+                Assert.False(File.Exists(file));
+                form.tbPassword.Text = "bob1";
+                Assert.Null(form.LogIn());
+            }
+            var saved = JsonConvert.DeserializeObject<Settings>(File.ReadAllText(file));
+            Assert.Equal(("bob", "bob1"), (saved.UserName, EasyCrypto.AesEncryption.DecryptWithPassword(saved.Hash, "AES_PASSWORD_PLACEHOLDER")));
+            Assert.NotEqual(SettingsServices.Settings.Cookies, saved.Cookies);
+            Assert.Equal(SettingsServices.Settings.Cookies, EncryptionHelper.Decrypt(saved.Cookies));
+
+            SettingsServices.Refresh();
+            Assert.Empty(Dialogs(() => Assert.True(AuthServices.CheckIfLoggedIn())));
+
+            SettingsServices.Settings.Cookies = "0BAD";
+            SettingsServices.Save();
+            SettingsServices.Refresh();
+            Assert.Empty(Dialogs(() => Assert.True(AuthServices.CheckIfLoggedIn())));
+            // The renewed session serves the program's calls that send the saved cookie.
+            Assert.Empty(Dialogs(() => Assert.NotNull(TeamUserApi.GetAllTeamsUser())));
+        }
+
+        [Fact]
+        public void Main_with_five_arguments_sends_a_PNG_copy_of_the_image_to_the_team_or_the_default_team()
+        {
+            Pts.LogIn("alice");
+            int team = Pts.NewTeam("auto"), other = Pts.NewTeam("auto default");
+            var jpg = Jpg();
+            Assert.Empty(Dialogs(() => RunMain("EURUSD", "auto", "60", jpg, team.ToString())));
+            Assert.True(File.Exists(Path.ChangeExtension(jpg, ".png")));
+            var sent = Assert.Single(AnalysisApi.Get(null, team));
+            Assert.Equal(("EURUSD", "auto", 60, ".png"), (sent.Symbol, sent.Note, sent.Period, Path.GetExtension(sent.ImageFileName)));
+
+            SettingsServices.Settings.DefaultTeam = other;
+            Assert.Empty(Dialogs(() => RunMain("GBPUSD", "", "240", Jpg(), "0")));
+            Assert.Equal("GBPUSD", Assert.Single(AnalysisApi.Get(null, other)).Symbol);
+        }
+
+        [Fact]
+        public void CopyTemplateToM4_downloads_the_templates_for_the_terminal_and_lists_their_pairs()
+        {
+            Pts.LogIn("alice");
+            int team = Pts.NewTeam("templates");
+            foreach (var (symbol, period) in new[] { ("EURUSD", 60), ("GBPUSD", 240) })
+            {
+                var tpl = Temp(".tpl");
+                File.WriteAllText(tpl, "<chart>" + symbol);
+                Assert.True(AnalysisApi.Create(new AnalizeSendDto { TeamId = team, Symbol = symbol, Period = period, TemplateFile = new FileInfo(tpl) }));
+            }
+            var list = AnalysisApi.Get(null, team).Select(Local).ToList();
+            var mt4 = Mt4Folder();
+
+            Assert.Empty(Dialogs(() => Assert.True(Mt4Services.CopyTemplateToM4(list, mt4))));
+            Assert.True(File.Exists(Path.Combine(Program.DefaultPath, team.ToString(), list[1].TemplateFileName)));
+            Assert.Equal(new[] { "<chart>EURUSD", "<chart>GBPUSD" },
+                new[] { "TemplateTMP.tpl", "TemplateTMP1.tpl" }.Select(f => File.ReadAllText(Path.Combine(mt4, "templates", f))));
+            Assert.Equal(2, Mt4.GetCountAnalysis());
+            Assert.Equal(("EURUSD", 60, "GBPUSD", 240), (Mt4.GetSymbol2(0), Mt4.GetPeriod2(0), Mt4.GetSymbol2(1), Mt4.GetPeriod2(1)));
+        }
+
+        [Fact]
+        public void AnalyzeForm_downloads_an_image_kept_on_the_server_only_and_shows_it()
+        {
+            Pts.LogIn("alice");
+            int team = Pts.NewTeam("image");
+            Assert.True(AnalysisApi.Create(new AnalizeSendDto { TeamId = team, Symbol = "EURUSD", Period = 60, ImageFile = new FileInfo(Jpg()) }));
+            var analyze = Local(Assert.Single(AnalysisApi.Get(null, team)));
+            var local = Path.Combine(Program.DefaultPath, team.ToString(), analyze.ImageFileName);
+            Assert.False(File.Exists(local));
+
+            using (var form = new AnalyzeForm(analyze, false))
+            {
+                Assert.Empty(Dialogs(() => { form.Show(); Application.DoEvents(); }));
+                Assert.True(File.Exists(local));
+                Assert.Equal(new Size(40, 30), form.pictureBox.Image.Size);
+            }
+        }
+
+        [Fact]
+        public void CopyFileToMt4_installs_the_scripts_and_the_library_and_reports_a_missing_file()
+        {
+            Pts.LogIn("alice");
+            var terminal = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "MetaQuotes", "Terminal", Guid.NewGuid().ToString("N"));
+            var scripts = Directory.CreateDirectory(Path.Combine(terminal, "MQL4", "Scripts")).FullName;
+            var libraries = Directory.CreateDirectory(Path.Combine(terminal, "MQL4", "Libraries")).FullName;
+            var source = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mt4")).FullName;
+            var files = new[] { "ST_Downloader.ex4", "ST_Publisher.ex4", "Analysis.mt4.dll" };
+            foreach (var f in files)
+                File.WriteAllText(Path.Combine(source, f), f);
+
+            Assert.Equal(new[] { Translation.T("Copy_script_ok") }, Pts.Answering(() => Mt4Services.CopyFileToMt4()));
+            Assert.Equal(files, new[] { scripts, scripts, libraries }.Zip(files, (d, f) => File.ReadAllText(Path.Combine(d, f))));
+
+            File.Delete(Path.Combine(source, files[1]));
+            File.Delete(Path.Combine(scripts, files[1]));
+            Assert.Equal(new[] { Translation.T("Copy_script_error") }, Pts.Answering(() => Mt4Services.CopyFileToMt4()));
+        }
+
+        [Fact]
+        public void CopyTemplateToM4_skips_a_template_name_that_leaves_the_team_folder()
+        {
+            Pts.LogIn("alice");
+            Directory.CreateDirectory(Path.Combine(Program.DefaultPath, "7"));
+            File.WriteAllText(Path.Combine(Program.DefaultPath, "x"), "<chart>");
+            var mt4 = Mt4Folder();
+            var escaping = new Analyze { CloudTeamId = 7, Symbol = "EURUSD", Period = 60, TemplateFileName = "..\\x" };
+
+            Assert.Empty(Dialogs(() => Assert.False(Mt4Services.CopyTemplateToM4(new List<Analyze> { escaping }, mt4))));
+            Assert.Empty(Directory.GetFiles(Path.Combine(mt4, "templates")));
+        }
+
+        [DbFact]
+        public void Main_without_arguments_keeps_the_20_newest_analyses_and_shows_the_newest_in_the_status_bar()
+        {
+            Pts.LogIn("alice");
+            Directory.CreateDirectory(Program.DefaultPath);
+            // Newer than anything on the server, so the status bar's first poll brings nothing.
+            var newest = DateTime.Now.AddDays(1);
+            using (var context = new AppDbContext())
+            {
+                context.Analysis.RemoveRange(context.Analysis.ToList());
+                context.Teams.RemoveRange(context.Teams.ToList());
+                context.Teams.Add(new Team { CloudTeamId = 1, Name = "local" });
+                // One by one, so that the local Ids follow the dates.
+                for (int i = 24; i >= 0; i--)
+                {
+                    context.Analysis.Add(new Analyze { Symbol = "S" + i, CreateDate = newest.AddMinutes(-i), Status = i == 0 ? Color.Red.ToArgb() : 0 });
+                    context.SaveChanges();
+                }
+            }
+            string label = null;
+            Color mark = Color.Empty, bar = Color.Empty;
+            var deadline = DateTime.Now.AddSeconds(60);
+            using (var watch = new Timer { Interval = 50 })
+            {
+                watch.Tick += (s, e) =>
+                {
+                    var form = Application.OpenForms.OfType<MainForm>().FirstOrDefault();
+                    var poll = (Timer)(form == null ? null : Field(form, "timer1"));
+                    // Closed once shown and its first poll has ended (the poll sets 20 s and enables the timer again).
+                    if (form != null && (form.Visible && poll.Interval == 20000 && poll.Enabled || DateTime.Now > deadline))
+                    {
+                        label = ((Control)Field(form, "llLastAnalize")).Text;
+                        mark = ((Control)Field(form, "pictureBox1")).BackColor;
+                        bar = form.BackColor;
+                        form.Close();
+                    }
+                };
+                watch.Start();
+                Assert.Empty(Dialogs(() => RunMain()));
+            }
+            Assert.Equal(newest.ToShortDateString() + "   " + newest.ToString("HH:mm") + "   S0", label);
+            Assert.Equal((Color.Red.ToArgb(), Color.FromArgb(68, 151, 0).ToArgb()), (mark.ToArgb(), bar.ToArgb()));
+            var tray = (NotifyIcon)typeof(Program).GetField("trayIcon", Private).GetValue(null);
+            Assert.Equal(new[] { "Show config", "Exit" }, tray.ContextMenu.MenuItems.Cast<MenuItem>().Select(m => m.Text));
+            Assert.False(tray.Visible);
+            using (var context = new AppDbContext())
+                Assert.Equal(Enumerable.Range(0, 20).Select(i => "S" + i), context.Analysis.OrderByDescending(a => a.Id).Select(a => a.Symbol).ToList());
+        }
+
+        [DbFact]
+        public void SettingsForm_saves_the_settings_the_program_path_and_the_teams()
+        {
+            Pts.LogIn("alice");
+            int hidden = Pts.NewTeam("settings hidden"), shown = Pts.NewTeam("settings shown");
+            using (var form = new SettingsForm())
+            {
+                Assert.Empty(Dialogs(() => { form.LoadSettings(); form.LoadTeams(); }));
+                int h = form.teams.FindIndex(t => t.TeamId == hidden), s = form.teams.FindIndex(t => t.TeamId == shown);
+                form.clbTeams.SetItemChecked(h, false);
+                form.clbTeams.SetItemChecked(s, true);
+                form.cbDefaultTeam.SelectedIndex = s;
+                form.cbLang.SelectedIndex = 1;
+                form.tbHotKey.Text = "Ctrl+Alt+K";
+                form.cbSound.SelectedIndex = 1;
+                form.numTop.Value = 7;
+                form.chkAutoStart.Checked = false;
+                Assert.Empty(Dialogs(() => Assert.True(form.SaveSettings())));
+            }
+            SettingsServices.Refresh();
+            var set = SettingsServices.Settings;
+            Assert.Equal(("local", "en", "Ctrl+Alt+K", "default", 7, shown), (set.Server, set.lang, set.HotKey, set.AudioNotification, set.DecreaseTop, set.DefaultTeam));
+            Assert.Equal(Application.ExecutablePath, File.ReadAllText(Path.Combine(Main.DefaultPath, "path")));
+            using (var context = new AppDbContext())
+                Assert.Subset(new HashSet<int>(context.Teams.Select(t => t.CloudTeamId)), new HashSet<int> { hidden, shown });
+            var onServer = TeamUserApi.GetAllTeamsUser();
+            Assert.Equal((false, true), (onServer.Single(t => t.TeamId == hidden).ShowOnDesktop, onServer.Single(t => t.TeamId == shown).ShowOnDesktop));
+        }
+
+        [DbFact]
+        public async Task GetNewAnalisis_stores_the_new_analyses_and_returns_the_newest_once()
+        {
+            Pts.LogIn("carol");
+            int team = Pts.NewTeam("poll");
+            foreach (var symbol in new[] { "EURUSD", "GBPUSD" })
+                Assert.True(AnalysisApi.Create(new AnalizeSendDto { TeamId = team, Symbol = symbol, Period = 60 }));
+            using (var context = new AppDbContext())
+            {
+                context.Analysis.RemoveRange(context.Analysis.ToList());
+                context.SaveChanges();
+                var poll = new AnalizeServices();
+                Assert.Equal("GBPUSD", (await poll.GetNewAnalisis(context)).Symbol);
+                Assert.Equal(HttpStatusCode.OK, poll.HttpStatusCode);
+                Assert.Equal(new[] { "EURUSD", "GBPUSD" }, context.Analysis.Where(a => a.CloudTeamId == team).OrderBy(a => a.Id).Select(a => a.Symbol).ToList());
+
+                poll = new AnalizeServices();
+                Assert.Null(await poll.GetNewAnalisis(context));
+                Assert.Equal(HttpStatusCode.OK, poll.HttpStatusCode);
+            }
+        }
+
+        [DbFact]
+        public void SendAnalysis_sends_the_screenshot_the_voice_note_and_the_template_and_removes_the_files()
+        {
+            Pts.LogIn("bob");
+            int team = Pts.NewTeam("send");
+            using (var context = new AppDbContext())
+            {
+                context.Teams.Add(new Team { CloudTeamId = team, Name = "send" });
+                context.SaveChanges();
+            }
+            var template = Temp(".tpl");
+            File.WriteAllText(template, "<chart>");
+
+            var opened = Dialogs(() => Main.SendAnalysis("EURUSD", 60, template, 0), f =>
+            {
+                if (!(f is AudioForm audio))
+                    return;
+                audio.cbTeam.SelectedIndex = audio.teams.FindIndex(t => t.CloudTeamId == team);
+                using (var wav = new WaveFileWriter(Main.DefaultFilePath + ".wav", new WaveFormat(44100, 1)))
+                    wav.Write(new byte[44100], 0, 44100);
+                ((AnalizeSendDto)Field(audio, "analize")).AudioFile = new FileInfo(Main.DefaultFilePath + ".wav");
+                audio.btnSend.PerformClick();
+            });
+            Assert.Contains("AudioForm", opened);
+            var sent = Assert.Single(AnalysisApi.Get(null, team));
+            Assert.Equal(("EURUSD", 60, ".jpg", ".mp3", ".tpl"),
+                (sent.Symbol, sent.Period, Path.GetExtension(sent.ImageFileName), Path.GetExtension(sent.AudioFileName), Path.GetExtension(sent.TemplateFileName)));
+            Assert.All(new[] { ".jpg", ".wav", ".mp3" }, ext => Assert.False(File.Exists(Main.DefaultFilePath + ext)));
+            Assert.False(File.Exists(template));
+        }
+    }
+}

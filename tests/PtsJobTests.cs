@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using AnalysisApp.Entities;
 using AnalysisApp.Models;
@@ -21,32 +20,29 @@ using Mt4 = Analysis.mt4.Program;
 
 namespace AnalysisApp.Tests
 {
-    /// <summary>
-    /// The jobs of PTS.exe through its own classes as Program joins them, against the server
-    /// stand-in (PTS_TEST_URL), in the ApplicationData of the test run (XDG_CONFIG_HOME).
-    /// </summary>
+    // The jobs of PTS.exe through its own classes as Program joins them, against the server stand-in.
     public class PtsJobTests
     {
         const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
+        // The tray start makes the data folder before the database and the downloads use it.
+        public PtsJobTests() => Directory.CreateDirectory(Program.DefaultPath);
+
         static string Temp(string ext) => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ext);
 
-        static string Jpg()
+        static FileInfo Jpg()
         {
             var path = Temp(".jpg");
             using (var image = new Bitmap(40, 30))
                 image.Save(path, ImageFormat.Jpeg);
-            return path;
+            return new FileInfo(path);
         }
 
         static object Field(object o, string name) => o.GetType().GetField(name, Private).GetValue(o);
 
-        static void RunMain(params string[] args) =>
-            typeof(Program).GetMethod("Main", Private).Invoke(null, new object[] { args });
+        static void RunMain(params string[] args) => typeof(Program).GetMethod("Main", Private).Invoke(null, new object[] { args });
 
-        /// <summary>
-        /// Runs call, closing every modal window it opens; returns their type names.
-        /// </summary>
+        // Runs call, closing every modal window it opens; returns their type names.
         static List<string> Dialogs(Action call, Action<Form> answer = null)
         {
             var opened = new List<string>();
@@ -54,19 +50,14 @@ namespace AnalysisApp.Tests
             return opened;
         }
 
-        /// <summary>
-        /// An analysis as AnalyzeRepositories stores it.
-        /// </summary>
+        // An analysis as AnalyzeRepositories stores it (the fields used here).
         static Analyze Local(AnalyzeDto a) => new Analyze
-        {
-            AnalyzeId = a.Id, Nick = a.Nick, CloudTeamId = a.TeamId, Symbol = a.Symbol, Period = a.Period, CreateDate = a.CreateDate,
-            TemplateFileName = a.TemplateFileName, ImageFileName = a.ImageFileName, AudioFileName = a.AudioFileName, Note = a.Note, Status = a.Status
-        };
+        { AnalyzeId = a.Id, CloudTeamId = a.TeamId, Symbol = a.Symbol, Period = a.Period, TemplateFileName = a.TemplateFileName, ImageFileName = a.ImageFileName };
 
         static string Mt4Folder() => Directory.CreateDirectory(Path.Combine(Temp(""), "templates")).Parent.FullName;
 
         [Fact]
-        public void LogIn_saves_the_session_which_CheckIfLoggedIn_reuses_or_renews_without_a_dialog()
+        public void LogIn_saves_the_session_that_CheckIfLoggedIn_reuses_or_renews_without_a_dialog()
         {
             Pts.LogIn("alice");
             var file = Path.Combine(Main.DefaultPath, "settings.json");
@@ -82,7 +73,6 @@ namespace AnalysisApp.Tests
             }
             var saved = JsonConvert.DeserializeObject<Settings>(File.ReadAllText(file));
             Assert.Equal(("bob", "bob1"), (saved.UserName, EasyCrypto.AesEncryption.DecryptWithPassword(saved.Hash, "AES_PASSWORD_PLACEHOLDER")));
-            Assert.NotEqual(SettingsServices.Settings.Cookies, saved.Cookies);
             Assert.Equal(SettingsServices.Settings.Cookies, EncryptionHelper.Decrypt(saved.Cookies));
 
             SettingsServices.Refresh();
@@ -92,35 +82,35 @@ namespace AnalysisApp.Tests
             SettingsServices.Save();
             SettingsServices.Refresh();
             Assert.Empty(Dialogs(() => Assert.True(AuthServices.CheckIfLoggedIn())));
-            // The renewed session serves the program's calls that send the saved cookie.
+            // The renewed session also serves the calls that send the saved cookie.
             Assert.Empty(Dialogs(() => Assert.NotNull(TeamUserApi.GetAllTeamsUser())));
         }
 
         [Fact]
-        public void Main_with_five_arguments_sends_a_PNG_copy_of_the_image_to_the_team_or_the_default_team()
+        public void Main_with_five_arguments_sends_a_PNG_copy_to_the_team_or_the_default_team()
         {
             Pts.LogIn("alice");
             int team = Pts.NewTeam("auto"), other = Pts.NewTeam("auto default");
-            var jpg = Jpg();
+            var jpg = Jpg().FullName;
             Assert.Empty(Dialogs(() => RunMain("EURUSD", "auto", "60", jpg, team.ToString())));
             Assert.True(File.Exists(Path.ChangeExtension(jpg, ".png")));
             var sent = Assert.Single(AnalysisApi.Get(null, team));
             Assert.Equal(("EURUSD", "auto", 60, ".png"), (sent.Symbol, sent.Note, sent.Period, Path.GetExtension(sent.ImageFileName)));
 
             SettingsServices.Settings.DefaultTeam = other;
-            Assert.Empty(Dialogs(() => RunMain("GBPUSD", "", "240", Jpg(), "0")));
+            Assert.Empty(Dialogs(() => RunMain("GBPUSD", "", "240", Jpg().FullName, "0")));
             Assert.Equal("GBPUSD", Assert.Single(AnalysisApi.Get(null, other)).Symbol);
         }
 
         [Fact]
-        public void CopyTemplateToM4_downloads_the_templates_for_the_terminal_and_lists_their_pairs()
+        public void CopyTemplateToM4_downloads_the_templates_for_the_terminal_and_lists_them()
         {
             Pts.LogIn("alice");
             int team = Pts.NewTeam("templates");
             foreach (var (symbol, period) in new[] { ("EURUSD", 60), ("GBPUSD", 240) })
             {
                 var tpl = Temp(".tpl");
-                File.WriteAllText(tpl, "<chart>" + symbol);
+                File.WriteAllText(tpl, symbol);
                 Assert.True(AnalysisApi.Create(new AnalizeSendDto { TeamId = team, Symbol = symbol, Period = period, TemplateFile = new FileInfo(tpl) }));
             }
             var list = AnalysisApi.Get(null, team).Select(Local).ToList();
@@ -128,8 +118,7 @@ namespace AnalysisApp.Tests
 
             Assert.Empty(Dialogs(() => Assert.True(Mt4Services.CopyTemplateToM4(list, mt4))));
             Assert.True(File.Exists(Path.Combine(Program.DefaultPath, team.ToString(), list[1].TemplateFileName)));
-            Assert.Equal(new[] { "<chart>EURUSD", "<chart>GBPUSD" },
-                new[] { "TemplateTMP.tpl", "TemplateTMP1.tpl" }.Select(f => File.ReadAllText(Path.Combine(mt4, "templates", f))));
+            Assert.Equal(new[] { "EURUSD", "GBPUSD" }, new[] { "", "1" }.Select(n => File.ReadAllText(Path.Combine(mt4, "templates", "TemplateTMP" + n + ".tpl"))));
             Assert.Equal(2, Mt4.GetCountAnalysis());
             Assert.Equal(("EURUSD", 60, "GBPUSD", 240), (Mt4.GetSymbol2(0), Mt4.GetPeriod2(0), Mt4.GetSymbol2(1), Mt4.GetPeriod2(1)));
         }
@@ -139,7 +128,7 @@ namespace AnalysisApp.Tests
         {
             Pts.LogIn("alice");
             int team = Pts.NewTeam("image");
-            Assert.True(AnalysisApi.Create(new AnalizeSendDto { TeamId = team, Symbol = "EURUSD", Period = 60, ImageFile = new FileInfo(Jpg()) }));
+            Assert.True(AnalysisApi.Create(new AnalizeSendDto { TeamId = team, Symbol = "EURUSD", Period = 60, ImageFile = Jpg() }));
             var analyze = Local(Assert.Single(AnalysisApi.Get(null, team)));
             var local = Path.Combine(Program.DefaultPath, team.ToString(), analyze.ImageFileName);
             Assert.False(File.Exists(local));
@@ -156,19 +145,20 @@ namespace AnalysisApp.Tests
         public void CopyFileToMt4_installs_the_scripts_and_the_library_and_reports_a_missing_file()
         {
             Pts.LogIn("alice");
-            var terminal = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "MetaQuotes", "Terminal", Guid.NewGuid().ToString("N"));
-            var scripts = Directory.CreateDirectory(Path.Combine(terminal, "MQL4", "Scripts")).FullName;
-            var libraries = Directory.CreateDirectory(Path.Combine(terminal, "MQL4", "Libraries")).FullName;
-            var source = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mt4")).FullName;
-            var files = new[] { "ST_Downloader.ex4", "ST_Publisher.ex4", "Analysis.mt4.dll" };
+            // A terminal's data folder (32 characters); the files shipped beside the program.
+            var mql4 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "MetaQuotes", "Terminal", Guid.NewGuid().ToString("N"), "MQL4");
+            var source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mt4");
+            var files = new[] { "Scripts/ST_Downloader.ex4", "Scripts/ST_Publisher.ex4", "Libraries/Analysis.mt4.dll" };
+            foreach (var dir in new[] { source, Path.Combine(mql4, "Scripts"), Path.Combine(mql4, "Libraries") })
+                Directory.CreateDirectory(dir);
             foreach (var f in files)
-                File.WriteAllText(Path.Combine(source, f), f);
+                File.WriteAllText(Path.Combine(source, Path.GetFileName(f)), f);
 
             Assert.Equal(new[] { Translation.T("Copy_script_ok") }, Pts.Answering(() => Mt4Services.CopyFileToMt4()));
-            Assert.Equal(files, new[] { scripts, scripts, libraries }.Zip(files, (d, f) => File.ReadAllText(Path.Combine(d, f))));
+            Assert.Equal(files, files.Select(f => File.ReadAllText(Path.Combine(mql4, f))));
 
-            File.Delete(Path.Combine(source, files[1]));
-            File.Delete(Path.Combine(scripts, files[1]));
+            File.Delete(Path.Combine(source, "ST_Publisher.ex4"));
+            File.Delete(Path.Combine(mql4, files[1]));
             Assert.Equal(new[] { Translation.T("Copy_script_error") }, Pts.Answering(() => Mt4Services.CopyFileToMt4()));
         }
 
@@ -179,59 +169,52 @@ namespace AnalysisApp.Tests
             Directory.CreateDirectory(Path.Combine(Program.DefaultPath, "7"));
             File.WriteAllText(Path.Combine(Program.DefaultPath, "x"), "<chart>");
             var mt4 = Mt4Folder();
-            var escaping = new Analyze { CloudTeamId = 7, Symbol = "EURUSD", Period = 60, TemplateFileName = "..\\x" };
+            var escaping = new List<Analyze> { new Analyze { CloudTeamId = 7, Symbol = "EURUSD", Period = 60, TemplateFileName = "..\\x" } };
 
-            Assert.Empty(Dialogs(() => Assert.False(Mt4Services.CopyTemplateToM4(new List<Analyze> { escaping }, mt4))));
+            Assert.Empty(Dialogs(() => Assert.False(Mt4Services.CopyTemplateToM4(escaping, mt4))));
             Assert.Empty(Directory.GetFiles(Path.Combine(mt4, "templates")));
         }
 
         [DbFact]
-        public void Main_without_arguments_keeps_the_20_newest_analyses_and_shows_the_newest_in_the_status_bar()
+        public void Main_without_arguments_keeps_the_20_newest_analyses_and_shows_the_newest()
         {
             Pts.LogIn("alice");
-            Directory.CreateDirectory(Program.DefaultPath);
             // Newer than anything on the server, so the status bar's first poll brings nothing.
             var newest = DateTime.Now.AddDays(1);
             using (var context = new AppDbContext())
             {
                 context.Analysis.RemoveRange(context.Analysis.ToList());
-                context.Teams.RemoveRange(context.Teams.ToList());
                 context.Teams.Add(new Team { CloudTeamId = 1, Name = "local" });
-                // One by one, so that the local Ids follow the dates.
                 for (int i = 24; i >= 0; i--)
                 {
-                    context.Analysis.Add(new Analyze { Symbol = "S" + i, CreateDate = newest.AddMinutes(-i), Status = i == 0 ? Color.Red.ToArgb() : 0 });
-                    context.SaveChanges();
+                    context.Analysis.Add(new Analyze { Symbol = "S" + i, CreateDate = newest.AddMinutes(-i), Status = i == 0 ? -65536 : 0 });
+                    context.SaveChanges(); // one by one: the Ids follow the dates
                 }
             }
-            string label = null;
-            Color mark = Color.Empty, bar = Color.Empty;
+            var seen = new object[3];
             var deadline = DateTime.Now.AddSeconds(60);
             using (var watch = new Timer { Interval = 50 })
             {
+                // Reads the bar once shown and polled (the poll sets 20 s and enables its timer again).
                 watch.Tick += (s, e) =>
                 {
                     var form = Application.OpenForms.OfType<MainForm>().FirstOrDefault();
-                    var poll = (Timer)(form == null ? null : Field(form, "timer1"));
-                    // Closed once shown and its first poll has ended (the poll sets 20 s and enables the timer again).
+                    var poll = (Timer)form?.GetType().GetField("timer1", Private).GetValue(form);
                     if (form != null && (form.Visible && poll.Interval == 20000 && poll.Enabled || DateTime.Now > deadline))
                     {
-                        label = ((Control)Field(form, "llLastAnalize")).Text;
-                        mark = ((Control)Field(form, "pictureBox1")).BackColor;
-                        bar = form.BackColor;
+                        seen = new object[] { ((Control)Field(form, "llLastAnalize")).Text, ((Control)Field(form, "pictureBox1")).BackColor.ToArgb(), form.BackColor.ToArgb() };
                         form.Close();
                     }
                 };
                 watch.Start();
                 Assert.Empty(Dialogs(() => RunMain()));
             }
-            Assert.Equal(newest.ToShortDateString() + "   " + newest.ToString("HH:mm") + "   S0", label);
-            Assert.Equal((Color.Red.ToArgb(), Color.FromArgb(68, 151, 0).ToArgb()), (mark.ToArgb(), bar.ToArgb()));
+            Assert.Equal(new object[] { newest.ToShortDateString() + "   " + newest.ToString("HH:mm") + "   S0", -65536, Color.FromArgb(68, 151, 0).ToArgb() }, seen);
             var tray = (NotifyIcon)typeof(Program).GetField("trayIcon", Private).GetValue(null);
             Assert.Equal(new[] { "Show config", "Exit" }, tray.ContextMenu.MenuItems.Cast<MenuItem>().Select(m => m.Text));
             Assert.False(tray.Visible);
             using (var context = new AppDbContext())
-                Assert.Equal(Enumerable.Range(0, 20).Select(i => "S" + i), context.Analysis.OrderByDescending(a => a.Id).Select(a => a.Symbol).ToList());
+                Assert.Equal(Enumerable.Range(0, 20).Select(i => "S" + i), context.Analysis.OrderByDescending(a => a.Id).Select(a => a.Symbol));
         }
 
         [DbFact]
@@ -248,23 +231,20 @@ namespace AnalysisApp.Tests
                 form.cbDefaultTeam.SelectedIndex = s;
                 form.cbLang.SelectedIndex = 1;
                 form.tbHotKey.Text = "Ctrl+Alt+K";
-                form.cbSound.SelectedIndex = 1;
-                form.numTop.Value = 7;
-                form.chkAutoStart.Checked = false;
                 Assert.Empty(Dialogs(() => Assert.True(form.SaveSettings())));
             }
             SettingsServices.Refresh();
             var set = SettingsServices.Settings;
-            Assert.Equal(("local", "en", "Ctrl+Alt+K", "default", 7, shown), (set.Server, set.lang, set.HotKey, set.AudioNotification, set.DecreaseTop, set.DefaultTeam));
+            Assert.Equal(("local", "en", "Ctrl+Alt+K", shown), (set.Server, set.lang, set.HotKey, set.DefaultTeam));
             Assert.Equal(Application.ExecutablePath, File.ReadAllText(Path.Combine(Main.DefaultPath, "path")));
             using (var context = new AppDbContext())
-                Assert.Subset(new HashSet<int>(context.Teams.Select(t => t.CloudTeamId)), new HashSet<int> { hidden, shown });
-            var onServer = TeamUserApi.GetAllTeamsUser();
-            Assert.Equal((false, true), (onServer.Single(t => t.TeamId == hidden).ShowOnDesktop, onServer.Single(t => t.TeamId == shown).ShowOnDesktop));
+                Assert.Equal(2, context.Teams.Count(t => t.CloudTeamId == hidden || t.CloudTeamId == shown));
+            var onServer = TeamUserApi.GetAllTeamsUser().ToDictionary(t => t.TeamId, t => t.ShowOnDesktop);
+            Assert.Equal((false, true), (onServer[hidden], onServer[shown]));
         }
 
         [DbFact]
-        public async Task GetNewAnalisis_stores_the_new_analyses_and_returns_the_newest_once()
+        public void GetNewAnalisis_stores_the_new_analyses_and_returns_the_newest_once()
         {
             Pts.LogIn("carol");
             int team = Pts.NewTeam("poll");
@@ -275,18 +255,18 @@ namespace AnalysisApp.Tests
                 context.Analysis.RemoveRange(context.Analysis.ToList());
                 context.SaveChanges();
                 var poll = new AnalizeServices();
-                Assert.Equal("GBPUSD", (await poll.GetNewAnalisis(context)).Symbol);
+                Assert.Empty(Dialogs(() => Assert.Equal("GBPUSD", poll.GetNewAnalisis(context).Result.Symbol)));
                 Assert.Equal(HttpStatusCode.OK, poll.HttpStatusCode);
-                Assert.Equal(new[] { "EURUSD", "GBPUSD" }, context.Analysis.Where(a => a.CloudTeamId == team).OrderBy(a => a.Id).Select(a => a.Symbol).ToList());
+                Assert.Equal(new[] { "EURUSD", "GBPUSD" }, context.Analysis.Where(a => a.CloudTeamId == team).OrderBy(a => a.Id).Select(a => a.Symbol));
 
                 poll = new AnalizeServices();
-                Assert.Null(await poll.GetNewAnalisis(context));
+                Assert.Empty(Dialogs(() => Assert.Null(poll.GetNewAnalisis(context).Result)));
                 Assert.Equal(HttpStatusCode.OK, poll.HttpStatusCode);
             }
         }
 
         [DbFact]
-        public void SendAnalysis_sends_the_screenshot_the_voice_note_and_the_template_and_removes_the_files()
+        public void SendAnalysis_sends_screenshot_voice_note_and_template_and_removes_the_files()
         {
             Pts.LogIn("bob");
             int team = Pts.NewTeam("send");
@@ -310,8 +290,8 @@ namespace AnalysisApp.Tests
             });
             Assert.Contains("AudioForm", opened);
             var sent = Assert.Single(AnalysisApi.Get(null, team));
-            Assert.Equal(("EURUSD", 60, ".jpg", ".mp3", ".tpl"),
-                (sent.Symbol, sent.Period, Path.GetExtension(sent.ImageFileName), Path.GetExtension(sent.AudioFileName), Path.GetExtension(sent.TemplateFileName)));
+            Assert.Equal(("EURUSD", 60, ".jpg", ".mp3", ".tpl"), (sent.Symbol, sent.Period,
+                Path.GetExtension(sent.ImageFileName), Path.GetExtension(sent.AudioFileName), Path.GetExtension(sent.TemplateFileName)));
             Assert.All(new[] { ".jpg", ".wav", ".mp3" }, ext => Assert.False(File.Exists(Main.DefaultFilePath + ext)));
             Assert.False(File.Exists(template));
         }

@@ -30,19 +30,8 @@ namespace AnalysisApp.Services
                 return false;
             }
 
-            var UserName = SettingsServices.Settings.UserName;
-            // The saved hash is turned back into the password with the same passphrase that must
-            // have been used to store it; a different passphrase cannot recover it.
-            var Password = AesEncryption.DecryptWithPassword(SettingsServices.Settings.Hash, "AES_PASSWORD_PLACEHOLDER");
-
-            // Through AuthApi, so the renewed session is saved and sent by the program's own calls too.
-            var authApi = new AuthApi();
-            var result = authApi.LogIn(new UserModel { Username = UserName, Password = Password });
-            if (result)
-            {
-                BaseClient.SetParameters(UserName, Password, SettingsServices.Settings.Cookies);
+            if (LogIn())
                 return true;
-            }
 
             // The saved credentials were rejected, so the dialog decides the result.
             var logInForm = new LogInForm();
@@ -59,11 +48,14 @@ namespace AnalysisApp.Services
         /// </summary>
         public static bool LogIn()
         {
-            var authClient = new AuthClient();
             var UserName = SettingsServices.Settings.UserName;
+            // The saved hash is turned back into the password with the same passphrase that must
+            // have been used to store it; a different passphrase cannot recover it.
             var Password = AesEncryption.DecryptWithPassword(SettingsServices.Settings.Hash, "AES_PASSWORD_PLACEHOLDER");
 
-            var result = authClient.LogIn(UserName, Password);
+            // Through AuthApi, so the renewed session is saved and sent by the program's own calls too.
+            var result = new AuthApi().LogIn(new UserModel { Username = UserName, Password = Password });
+            if (result) BaseClient.SetParameters(UserName, Password, SettingsServices.Settings.Cookies);
             if (result) return true;
             return false;
         }

@@ -22,8 +22,7 @@ namespace AnalysisApp
     internal int status;
     private WaveInEvent waveIn;
     private WaveFileWriter writer;
-    private WaveOutEvent waveOut;
-    private AudioFileReader reader;
+    private readonly AudioPlayer player = new AudioPlayer();
 
     private string WavPath => Main.DefaultFilePath + ".wav";
 
@@ -87,7 +86,7 @@ namespace AnalysisApp
 
     private void btnRecord_Click(object sender, EventArgs e)
     {
-      StopPlaying();
+      player.Stop();
       if (waveIn != null)
         return;
       try
@@ -127,34 +126,14 @@ namespace AnalysisApp
     private void btnStop_Click(object sender, EventArgs e)
     {
       waveIn?.StopRecording();
-      StopPlaying();
+      player.Stop();
     }
 
     private void btnPlay_Click(object sender, EventArgs e)
     {
       if (waveIn != null || !File.Exists(WavPath))
         return;
-      StopPlaying();
-      try
-      {
-        reader = new AudioFileReader(WavPath);
-        waveOut = new WaveOutEvent();
-        waveOut.Init(reader);
-        waveOut.Play();
-      }
-      catch (Exception ex)
-      {
-        StopPlaying();
-        MessageBox.Show("Nie udało się odtworzyć nagrania.\r\n" + ex.Message, "Odtwarzanie", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-      }
-    }
-
-    private void StopPlaying()
-    {
-      waveOut?.Dispose();
-      waveOut = null;
-      reader?.Dispose();
-      reader = null;
+      player.Play(WavPath);
     }
 
     private void AudioForm_FormClosing(object sender, FormClosingEventArgs e)
@@ -168,7 +147,7 @@ namespace AnalysisApp
         waveIn.StopRecording();
         return;
       }
-      StopPlaying();
+      player.Stop();
     }
 
     private void InitializeComponent()

@@ -1,6 +1,5 @@
 using AnalysisApp.Entities;
 using AnalysisApp.WebApi;
-using NAudio.Wave;
 using System;
 using System.Drawing;
 using System.IO;
@@ -14,8 +13,7 @@ namespace AnalysisApp.Views
   public class AnalyzeForm : Form
   {
     private readonly Analyze analyze;
-    private WaveOutEvent waveOut;
-    private AudioFileReader reader;
+    private readonly AudioPlayer player = new AudioPlayer();
 
     public AnalyzeForm(Analyze analyze, bool quickView)
     {
@@ -67,32 +65,12 @@ namespace AnalysisApp.Views
       string path = LocalFile(analyze.AudioFileName);
       if (path == null)
         return;
-      StopPlaying();
-      try
-      {
-        reader = new AudioFileReader(path);
-        waveOut = new WaveOutEvent();
-        waveOut.Init(reader);
-        waveOut.Play();
-      }
-      catch (Exception ex)
-      {
-        StopPlaying();
-        MessageBox.Show("Nie udało się odtworzyć nagrania.\r\n" + ex.Message, "Odtwarzanie", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-      }
-    }
-
-    private void StopPlaying()
-    {
-      waveOut?.Dispose();
-      waveOut = null;
-      reader?.Dispose();
-      reader = null;
+      player.Play(path);
     }
 
     private void AnalyzeForm_FormClosed(object sender, FormClosedEventArgs e)
     {
-      StopPlaying();
+      player.Stop();
       pictureBox.Image?.Dispose();
     }
 

@@ -16,8 +16,7 @@ namespace AnalysisApp.Tests
     [Collection("client")]
     public class ClientTests
     {
-        static readonly string Url = Environment.GetEnvironmentVariable("PTS_TEST_URL") ?? "http://127.0.0.1:5080";
-        static readonly string RunId = Guid.NewGuid().ToString("N").Substring(0, 8);
+        static readonly string Url = Pts.Url;
 
         public ClientTests()
         {
@@ -29,7 +28,7 @@ namespace AnalysisApp.Tests
         {
             var request = new RestRequest(Method.POST);
             request.AddCookie(".AspNetCore.Identity.Application", BaseClient.UserData.Cookies);
-            request.AddJsonBody(new TeamReq { Name = name + " " + RunId });
+            request.AddJsonBody(new TeamReq { Name = name + " " + Pts.RunId });
             var response = new RestClient(Url + "/api/teams").Execute(request);
             Assert.True(response.IsSuccessful, response.Content);
             return new JsonDeserializer().Deserialize<TeamReq>(response).TeamId;

@@ -52,7 +52,19 @@ namespace AnalysisApp.Tests
 
         // An analysis as AnalyzeRepositories stores it (the fields used here).
         static Analyze Local(AnalyzeDto a) => new Analyze
-        { AnalyzeId = a.Id, CloudTeamId = a.TeamId, Symbol = a.Symbol, Period = a.Period, TemplateFileName = a.TemplateFileName, ImageFileName = a.ImageFileName };
+        { AnalyzeId = a.Id, CloudTeamId = a.TeamId, Symbol = a.Symbol, Period = a.Period, TemplateFileName = a.TemplateFileName, ImageFileName = a.ImageFileName, AudioFileName = a.AudioFileName };
+
+        // Lets the program's windows, timers and device threads run until done holds or the time is up.
+        static bool Pump(Func<bool> done, int ms = 10000)
+        {
+            var end = DateTime.Now.AddMilliseconds(ms);
+            while (!done() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return done();
+        }
 
         static string Mt4Folder() => Directory.CreateDirectory(Path.Combine(Temp(""), "templates")).Parent.FullName;
 
@@ -138,6 +150,40 @@ namespace AnalysisApp.Tests
                 Assert.Empty(Dialogs(() => { form.Show(); Application.DoEvents(); }));
                 Assert.True(File.Exists(local));
                 Assert.Equal(new Size(40, 30), form.pictureBox.Image.Size);
+            }
+        }
+
+        [Fact]
+        public void AnalyzeForm_downloads_a_voice_note_and_plays_it_to_the_end()
+        {
+            Pts.LogIn("alice");
+            int team = Pts.NewTeam("voice");
+            string wav = Temp(".wav"), mp3 = Temp(".mp3");
+            using (var writer = new WaveFileWriter(wav, new WaveFormat(44100, 1)))
+                writer.Write(new byte[88200], 0, 88200);
+            AudioServices.WaveToMP3(wav, mp3, 32);
+            Assert.True(AnalysisApi.Create(new AnalizeSendDto { TeamId = team, Symbol = "EURUSD", Period = 60, AudioFile = new FileInfo(mp3) }));
+            var analyze = Local(Assert.Single(AnalysisApi.Get(null, team)));
+
+            using (var form = new AnalyzeForm(analyze, false))
+            {
+                StoppedEventArgs stopped = null;
+                AudioFileReader reader = null;
+                // The texts of the message boxes shown, such as a failed play's.
+                Assert.Empty(Pts.Answering(() =>
+                {
+                    form.Show();
+                    form.btnPlay.PerformClick();
+                    var player = Field(form, "player");
+                    reader = (AudioFileReader)Field(player, "reader");
+                    var waveOut = (WaveOutEvent)Field(player, "waveOut");
+                    if (waveOut != null)
+                        waveOut.PlaybackStopped += (s, e) => stopped = e;
+                    Pump(() => stopped != null);
+                }));
+                Assert.True(File.Exists(Path.Combine(Program.DefaultPath, team.ToString(), analyze.AudioFileName)));
+                Assert.Null(stopped.Exception);
+                Assert.InRange(reader.CurrentTime.TotalSeconds, 0.9, 1.2);
             }
         }
 
@@ -283,12 +329,14 @@ namespace AnalysisApp.Tests
                 if (!(f is AudioForm audio))
                     return;
                 audio.cbTeam.SelectedIndex = audio.teams.FindIndex(t => t.CloudTeamId == team);
-                using (var wav = new WaveFileWriter(Main.DefaultFilePath + ".wav", new WaveFormat(44100, 1)))
-                    wav.Write(new byte[44100], 0, 44100);
-                ((AnalizeSendDto)Field(audio, "analize")).AudioFile = new FileInfo(Main.DefaultFilePath + ".wav");
+                // Half a second from the microphone; sending waits until the recording is stopped.
+                audio.btnRecord.PerformClick();
+                Pump(() => false, 500);
+                audio.btnStop.PerformClick();
+                Assert.True(Pump(() => audio.btnSend.Enabled));
                 audio.btnSend.PerformClick();
             });
-            Assert.Contains("AudioForm", opened);
+            Assert.Equal(new[] { "AudioForm" }, opened);
             var sent = Assert.Single(AnalysisApi.Get(null, team));
             Assert.Equal(("EURUSD", 60, ".jpg", ".mp3", ".tpl"), (sent.Symbol, sent.Period,
                 Path.GetExtension(sent.ImageFileName), Path.GetExtension(sent.AudioFileName), Path.GetExtension(sent.TemplateFileName)));

@@ -188,24 +188,33 @@ namespace AnalysisApp.Tests
         }
 
         [Fact]
-        public void CopyFileToMt4_installs_the_scripts_and_the_library_and_reports_a_missing_file()
+        public void CopyFileToMt4_installs_the_shipped_files_into_MT4_and_MT5_terminals_once_and_reports_a_failed_copy()
         {
             Pts.LogIn("alice");
-            // A terminal's data folder (32 characters); the files shipped beside the program.
-            var mql4 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "MetaQuotes", "Terminal", Guid.NewGuid().ToString("N"), "MQL4");
-            var source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "mt4");
-            var files = new[] { "Scripts/ST_Downloader.ex4", "Scripts/ST_Publisher.ex4", "Libraries/Analysis.mt4.dll" };
-            foreach (var dir in new[] { source, Path.Combine(mql4, "Scripts"), Path.Combine(mql4, "Libraries") })
-                Directory.CreateDirectory(dir);
-            foreach (var f in files)
-                File.WriteAllText(Path.Combine(source, Path.GetFileName(f)), f);
+            // Terminals' data folders (32 characters); the files that the build ships beside the program.
+            var terminals = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "MetaQuotes", "Terminal");
+            string mt4 = Path.Combine(terminals, Guid.NewGuid().ToString("N")), mt5 = Path.Combine(terminals, Guid.NewGuid().ToString("N"));
+            var copies = new[] { "Scripts/ST_Downloader.ex4", "Scripts/ST_Publisher.ex4", "Libraries/Analysis.mt4.dll" }
+                .Select(f => (From: "mt4/" + Path.GetFileName(f), To: Path.Combine(mt4, "MQL4", f)))
+                .Concat(new[] { "Libraries/Analysis.mt5.dll", "Scripts/ST_Downloader.ex5", "Scripts/ST_Publisher.ex5", "Indicators/CandleSize.ex5",
+                    "Indicators/ST_Profit.ex5", "Experts/ST_Expert.ex5", "Indicators/FiboPlot01.ex5" }
+                .Select(f => (From: "mt5/" + Path.GetFileName(f), To: Path.Combine(mt5, "MQL5", f)))).ToList();
+            foreach (var copy in copies)
+                Directory.CreateDirectory(Path.GetDirectoryName(copy.To));
 
             Assert.Equal(new[] { Translation.T("Copy_script_ok") }, Pts.Answering(() => Mt4Services.CopyFileToMt4()));
-            Assert.Equal(files, files.Select(f => File.ReadAllText(Path.Combine(mql4, f))));
+            Assert.All(copies, c => Assert.Equal(File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, c.From)), File.ReadAllBytes(c.To)));
 
-            File.Delete(Path.Combine(source, "ST_Publisher.ex4"));
-            File.Delete(Path.Combine(mql4, files[1]));
+            // A copy that is not older than the shipped file stays as it is.
+            var kept = DateTime.Now.AddDays(1);
+            copies.ForEach(c => File.SetLastWriteTime(c.To, kept));
+            Assert.Equal(new[] { Translation.T("Copy_script_ok") }, Pts.Answering(() => Mt4Services.CopyFileToMt4()));
+            Assert.All(copies, c => Assert.Equal(kept, File.GetLastWriteTime(c.To)));
+
+            Directory.Delete(Path.Combine(mt4, "MQL4", "Libraries"), true);
             Assert.Equal(new[] { Translation.T("Copy_script_error") }, Pts.Answering(() => Mt4Services.CopyFileToMt4()));
+            Directory.Delete(mt4, true);
+            Directory.Delete(mt5, true);
         }
 
         [Fact]

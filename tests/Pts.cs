@@ -49,12 +49,13 @@ namespace AnalysisApp.Tests
 
         /// <summary>
         /// Runs call while a timer closes every modal window that opens (message boxes, dialogs),
-        /// first handing it to answer; returns the texts the closed message boxes showed.
+        /// first handing it to answer; returns the texts the closed message boxes showed. Windows
+        /// already open are left alone, so an answer can answer the windows its own clicks open.
         /// </summary>
         internal static List<string> Answering(Action call, Action<Form> answer = null)
         {
             var texts = new List<string>();
-            var seen = new HashSet<Form>();
+            var seen = new HashSet<Form>(Application.OpenForms.Cast<Form>());
             using (var timer = new Timer { Interval = 50 })
             {
                 timer.Tick += (s, e) =>

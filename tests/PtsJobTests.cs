@@ -333,19 +333,24 @@ namespace AnalysisApp.Tests
             var template = Temp(".tpl");
             File.WriteAllText(template, "<chart>");
 
+            List<string> recording = null;
             var opened = Dialogs(() => Main.SendAnalysis("EURUSD", 60, template, 0), f =>
             {
                 if (!(f is AudioForm audio))
                     return;
                 audio.cbTeam.SelectedIndex = audio.teams.FindIndex(t => t.CloudTeamId == team);
                 // Half a second from the microphone; sending waits until the recording is stopped.
-                audio.btnRecord.PerformClick();
-                Pump(() => false, 500);
-                audio.btnStop.PerformClick();
-                Assert.True(Pump(() => audio.btnSend.Enabled));
+                recording = Pts.Answering(() =>
+                {
+                    audio.btnRecord.PerformClick();
+                    Pump(() => false, 500);
+                    audio.btnStop.PerformClick();
+                    Pump(() => audio.btnSend.Enabled);
+                });
                 audio.btnSend.PerformClick();
             });
             Assert.Equal(new[] { "AudioForm" }, opened);
+            Assert.Empty(recording);
             var sent = Assert.Single(AnalysisApi.Get(null, team));
             Assert.Equal(("EURUSD", 60, ".jpg", ".mp3", ".tpl"), (sent.Symbol, sent.Period,
                 Path.GetExtension(sent.ImageFileName), Path.GetExtension(sent.AudioFileName), Path.GetExtension(sent.TemplateFileName)));

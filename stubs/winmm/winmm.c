@@ -130,7 +130,6 @@ static int open_device(DEVICE **handle, WAVEFORMATEX *format, void *callback, ui
     d->running = !input;
     d->format = *format;
     d->event = callback;
-    d->clock = now();
     pthread_condattr_t attr;
     pthread_condattr_init(&attr);
     pthread_condattr_setclock(&attr, CLOCK_MONOTONIC);

@@ -18,11 +18,12 @@ namespace AnalysisApp.WebApi
         #region GET
         /// <summary>
         /// These flags are static, so they are shared by every caller. error allows one silent
-        /// retry after a lost connection. errorCount limits 401 retries and how often other errors
-        /// are shown.
+        /// retry after a lost connection. unauthorizedCount limits 401 retries, and errorCount how
+        /// often other errors are shown.
         /// </summary>
         static bool error = false;
         static int errorCount = 0;
+        static int unauthorizedCount = 0;
         /// <summary>
         /// Returns null when there is no session or the user cancels after a lost connection.
         /// Returns an empty list on other failures, so a polling caller simply gets nothing new.
@@ -46,6 +47,7 @@ namespace AnalysisApp.WebApi
             {
                 error = false;
                 errorCount = 0;
+                unauthorizedCount = 0;
 
                 // The client may hold a refreshed cookie. Storing it keeps the session in step
                 // with the server for later calls.
@@ -54,11 +56,13 @@ namespace AnalysisApp.WebApi
             }
             else if (client.Response.StatusCode == HttpStatusCode.Unauthorized)
             {
-                errorCount++;
-                // The first 401 raises errorCount to 1 and allows one retry while the session
-                // still checks out. A second 401 raises it to 2 and stops the retries.
-                if (AuthServices.CheckIfLoggedIn() && errorCount < 2)
-                    return Get();
+                unauthorizedCount++;
+                // The first 401 raises unauthorizedCount to 1 and allows one retry while the
+                // session still checks out. A 401 on that retry raises it to 2 and stops the
+                // retries; the count then starts again for the next call.
+                if (AuthServices.CheckIfLoggedIn() && unauthorizedCount < 2)
+                    return Get(from, teamId);
+                unauthorizedCount = 0;
             }
             else if (System.Convert.ToInt32(client.Response.StatusCode) == 0)
             {
@@ -71,12 +75,12 @@ namespace AnalysisApp.WebApi
                 if (error == false && clientAuth.IsLogin(SettingsServices.Settings.Cookies))
                 {
                     error = true;
-                    return Get();
+                    return Get(from, teamId);
                 }
 
                 var result = System.Windows.Forms.MessageBox.Show("Brak połączenia z Internetem", "", System.Windows.Forms.MessageBoxButtons.RetryCancel, System.Windows.Forms.MessageBoxIcon.Information);
                 if (result == System.Windows.Forms.DialogResult.Retry)
-                    return Get();
+                    return Get(from, teamId);
 
                 return null;
             }

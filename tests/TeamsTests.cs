@@ -54,7 +54,7 @@ namespace AnalysisApp.Tests
                 Select(form.lvTeams, name);
                 form.tbTeamName.Text = renamed;
                 form.cbVisibility.SelectedIndex = (int)TeamVisibilityType.Internal;
-                form.EditTeam();
+                Assert.Empty(Pts.Answering(() => form.EditTeam()));
                 Assert.Contains(renamed + "|Właściciel|Wewnętrzny|XTB", Rows(form.lvTeams));
                 Assert.DoesNotContain(Rows(form.lvTeams), r => r.StartsWith(name));
             }

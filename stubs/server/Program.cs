@@ -118,7 +118,7 @@ api.MapPost("/teams", (HttpContext c, TeamReq t) =>
     return Results.Ok(new { t.TeamId });
 });
 
-api.MapPost("/teams/{id:int}", (HttpContext c, int id, TeamReq t) =>
+api.MapPut("/teams/{id:int}", (HttpContext c, int id, TeamReq t) =>
 {
     var team = teams.FirstOrDefault(x => x.TeamId == id);
     if (team == null || Role(Me(c), id, UserRoleType.Owner) == null) return Msg(403, "Tylko właściciel może zmienić team");

@@ -136,7 +136,7 @@ namespace AnalysisApp.WebApi
             // before this call.
             var client = new RestClient($"{Program.Url}/api/teams/{teamUser.TeamId}");
             client.Timeout = -1;
-            RestRequest request = new RestRequest(Method.POST);
+            RestRequest request = new RestRequest(Method.PUT);
             request.RequestFormat = RestSharp.DataFormat.Json;
             request.AddCookie(AuthApi.AspNetCoreIdentityApplication, SettingsServices.Settings.Cookies);
             request.AddJsonBody(teamUser);

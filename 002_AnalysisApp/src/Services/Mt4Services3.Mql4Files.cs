@@ -256,13 +256,15 @@ namespace AnalysisApp.Services
             try
             {
                 string content = "";
+                var copied = 0;
                 for (var i = 0; i < analysis.Count(); i++)
                 {
                     var index = analysis[i];
                     var destFile = Path.Combine(mt4Path, @"templates\TemplateTMP.tpl");
-                    // The first template has no number, so index i matches line pair i in
-                    // TemplateTMP.txt only while no entry is skipped.
-                    if (i > 0) destFile = Path.Combine(mt4Path, string.Format(@"templates\TemplateTMP{0}.tpl", i));
+                    // The first template has no number. Templates are numbered by copies made, not
+                    // by index, so a skipped entry keeps file n matching line pair n in
+                    // TemplateTMP.txt.
+                    if (copied > 0) destFile = Path.Combine(mt4Path, string.Format(@"templates\TemplateTMP{0}.tpl", copied));
 
                     if (File.Exists(destFile))
                         File.Delete(destFile);
@@ -282,6 +284,7 @@ namespace AnalysisApp.Services
                     if (File.Exists(source) || AnalysisApi.Download(index.CloudTeamId,index.TemplateFileName))
                     {
                         File.Copy(source, destFile);
+                        copied++;
 
                         content += string.Format("{0}\r\n{1}\r\n", index.Symbol, index.Period);
                     }

@@ -14,6 +14,7 @@ using AnalysisApp.Views;
 using AnalysisApp.WebApi;
 using NAudio.Wave;
 using Newtonsoft.Json;
+using TeamAnalysis.Client;
 using TeamAnalysis.Models;
 using Xunit;
 using Mt4 = Analysis.mt4.Program;
@@ -118,13 +119,15 @@ namespace AnalysisApp.Tests
         public void CopyTemplateToM4_downloads_the_templates_for_the_terminal_and_lists_them()
         {
             Pts.LogIn("alice");
-            int team = Pts.NewTeam("templates");
-            foreach (var (symbol, period) in new[] { ("EURUSD", 60), ("GBPUSD", 240) })
+            int team = Pts.NewTeam("templates"), other = Pts.NewTeam("templates other");
+            foreach (var (inTeam, symbol, period) in new[] { (team, "EURUSD", 60), (team, "GBPUSD", 240), (other, "USDJPY", 60) })
             {
                 var tpl = Temp(".tpl");
                 File.WriteAllText(tpl, symbol);
-                Assert.True(AnalysisApi.Create(new AnalizeSendDto { TeamId = team, Symbol = symbol, Period = period, TemplateFile = new FileInfo(tpl) }));
+                Assert.True(AnalysisApi.Create(new AnalizeSendDto { TeamId = inTeam, Symbol = symbol, Period = period, TemplateFile = new FileInfo(tpl) }));
             }
+            // A dead session that the client library cannot renew: the program renews it and fetches the same team again.
+            BaseClient.SetParameters("alice", "wrong", "0BAD");
             var list = AnalysisApi.Get(null, team).Select(Local).ToList();
             var mt4 = Mt4Folder();
 
@@ -218,7 +221,7 @@ namespace AnalysisApp.Tests
         }
 
         [Fact]
-        public void CopyTemplateToM4_skips_a_template_name_that_leaves_the_team_folder()
+        public void CopyTemplateToM4_skips_a_template_name_that_leaves_the_team_folder_and_numbers_the_next_in_its_place()
         {
             Pts.LogIn("alice");
             Directory.CreateDirectory(Path.Combine(Program.DefaultPath, "7"));
@@ -228,6 +231,13 @@ namespace AnalysisApp.Tests
 
             Assert.Empty(Dialogs(() => Assert.False(Mt4Services.CopyTemplateToM4(escaping, mt4))));
             Assert.Empty(Directory.GetFiles(Path.Combine(mt4, "templates")));
+
+            // The template after a skipped one is the first file and the first pair of the list.
+            File.WriteAllText(Path.Combine(Program.DefaultPath, "7", "next.tpl"), "GBPUSD");
+            escaping.Add(new Analyze { CloudTeamId = 7, Symbol = "GBPUSD", Period = 240, TemplateFileName = "next.tpl" });
+            Assert.Empty(Dialogs(() => Assert.True(Mt4Services.CopyTemplateToM4(escaping, mt4))));
+            Assert.Equal(new[] { "TemplateTMP.tpl" }, Directory.GetFiles(Path.Combine(mt4, "templates")).Select(Path.GetFileName));
+            Assert.Equal(("GBPUSD", 240, 1), (Mt4.GetSymbol2(0), Mt4.GetPeriod2(0), Mt4.GetCountAnalysis()));
         }
 
         [DbFact]

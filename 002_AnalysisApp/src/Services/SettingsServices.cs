@@ -35,12 +35,17 @@ namespace AnalysisApp.Services
             if (!Directory.Exists(Main.DefaultPath))
                 Directory.CreateDirectory(Main.DefaultPath);
 
-            // The clear cookies are put back after writing; if serialization throws, the encrypted
-            // value stays in memory.
+            // The clear cookies are put back after writing, also when writing throws.
             var cookies = _settings.Cookies;
             _settings.Cookies = EncryptionHelper.Encrypt(_settings.Cookies);
-            File.WriteAllText(_path, JsonConvert.SerializeObject(_settings));
-            _settings.Cookies = cookies;
+            try
+            {
+                File.WriteAllText(_path, JsonConvert.SerializeObject(_settings));
+            }
+            finally
+            {
+                _settings.Cookies = cookies;
+            }
         }
     }
 }

@@ -110,16 +110,16 @@ namespace AnalysisApp
         Bitmap bitmapImage;
         using (System.IO.Stream bmpStream = System.IO.File.Open(fileName, System.IO.FileMode.Open))
         {
-          System.Drawing.Image image = System.Drawing.Image.FromStream(bmpStream);
-
           // The image is copied before the stream closes, because an Image from FromStream needs
           // its stream kept open.
-          bitmapImage = new Bitmap(image);
+          using (System.Drawing.Image image = System.Drawing.Image.FromStream(bmpStream))
+            bitmapImage = new Bitmap(image);
         }
 
         string newPath = System.IO.Path.ChangeExtension(new System.IO.FileInfo(fileName).FullName, ".png");
 
-        bitmapImage.Save(newPath, System.Drawing.Imaging.ImageFormat.Png);
+        using (bitmapImage)
+          bitmapImage.Save(newPath, System.Drawing.Imaging.ImageFormat.Png);
         return newPath;
       }
       catch (Exception)

@@ -176,8 +176,11 @@ namespace AnalysisApp
             {
               sp = new System.Media.SoundPlayer(SettingsServices.Settings.AudioNotification);
             }
-            // PlaySync blocks the UI thread until the sound ends.
-            sp.PlaySync();
+            // PlaySync blocks the UI thread until the sound ends; the player and its stream are
+            // released after it.
+            using (sp)
+            using (sp.Stream)
+              sp.PlaySync();
           }
         }
         else if (serv.HttpStatusCode == System.Net.HttpStatusCode.OK)

@@ -131,7 +131,7 @@ namespace AnalysisApp
                     MessageBox.Show("Program musi zostać uruchomiony ponownie.");
                     // Leaves a marker file so the next start deletes it together with the database
                     // and recreates both, recovering from a database this code cannot read.
-                    File.AppendText(path);
+                    File.AppendText(path).Dispose();
                     return;
                 }
 

@@ -111,7 +111,8 @@ namespace AnalysisApp
         {
           File.Delete(imageFile.FullName);
         }
-        CaptureActiveWindow().Save(imageFile.FullName, ImageFormat.Jpeg);
+        using (var image = CaptureActiveWindow())
+          image.Save(imageFile.FullName, ImageFormat.Jpeg);
         return imageFile;
       }
       catch (Exception ex)
@@ -124,7 +125,8 @@ namespace AnalysisApp
       {
         try
         {
-          CaptureDesktop().Save(imageFile.FullName, ImageFormat.Jpeg);
+          using (var image = CaptureDesktop())
+            image.Save(imageFile.FullName, ImageFormat.Jpeg);
           return imageFile;
         }
         catch (Exception ex)

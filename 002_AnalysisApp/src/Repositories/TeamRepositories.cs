@@ -16,9 +16,9 @@ namespace AnalysisApp.Repositories
         public static List<Team> GetAllTeams(AppDbContext context)
         {
             // The given context is replaced by a new one, so unsaved changes in the caller's
-            // context are not in the result.
-            context = new AppDbContext();
-            return context.Teams.ToList();
+            // context are not in the result; the new one is disposed after the read.
+            using (context = new AppDbContext())
+                return context.Teams.ToList();
         }
 
         public static void Add(AppDbContext context, TeamUserRes teamDto)

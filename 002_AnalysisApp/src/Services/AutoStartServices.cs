@@ -20,9 +20,9 @@ namespace AnalysisApp.Services
             {
                 // CreateSubKey opens the key, or creates it if it is absent, so the value lookup
                 // always has a key to read.
-                var key = Registry.CurrentUser.CreateSubKey(RUN_LOCATION);
-                if (key.GetValueNames().Contains(VALUE_NAME))
-                    key.DeleteValue(VALUE_NAME);
+                using (var key = Registry.CurrentUser.CreateSubKey(RUN_LOCATION))
+                    if (key.GetValueNames().Contains(VALUE_NAME))
+                        key.DeleteValue(VALUE_NAME);
             }
             catch (Exception e)
             {
@@ -38,8 +38,8 @@ namespace AnalysisApp.Services
                 // The Run entry points at PTS.exe in the application folder, not at the running
                 // module path read above.
                 string thisMoudle = AppDomain.CurrentDomain.BaseDirectory + "PTS.exe";
-                var key = Registry.CurrentUser.CreateSubKey(RUN_LOCATION);
-                key.SetValue(VALUE_NAME, thisMoudle);
+                using (var key = Registry.CurrentUser.CreateSubKey(RUN_LOCATION))
+                    key.SetValue(VALUE_NAME, thisMoudle);
             }
             catch (Exception e)
             {
@@ -51,8 +51,9 @@ namespace AnalysisApp.Services
         {
             try
             {
-                var key = Registry.CurrentUser.CreateSubKey(RUN_LOCATION);
-                var value = (string)key.GetValue(VALUE_NAME);
+                string value;
+                using (var key = Registry.CurrentUser.CreateSubKey(RUN_LOCATION))
+                    value = (string)key.GetValue(VALUE_NAME);
                 // An entry that is missing or empty counts as disabled.
                 if (string.IsNullOrEmpty(value))
                     return false;

@@ -192,32 +192,32 @@ namespace AnalysisApp.Services
         /// Copies only when the target is missing or older; returns false and records the target's
         /// file name when the copy fails.
         /// </summary>
-        private static bool CopyFile(string file1, string file2)
+        private static bool CopyFile(string sourceFile, string destFile)
         {
             string version = "";
             try
             {
-                if (!File.Exists(file2))
+                if (!File.Exists(destFile))
                 {
-                    File.Copy(file1, file2);
+                    File.Copy(sourceFile, destFile);
                 }
                 else
                 {
-                    FileInfo f1 = new FileInfo(file2);
-                    FileInfo f2 = new FileInfo(file1);
+                    FileInfo destInfo = new FileInfo(destFile);
+                    FileInfo sourceInfo = new FileInfo(sourceFile);
 
-                    var v1 = FileVersionInfo.GetVersionInfo(file2);
+                    var destVersion = FileVersionInfo.GetVersionInfo(destFile);
                     // The name is set only after the target's version info is read, so a failure
                     // before that leaves an empty name.
-                    version = v1.FileName;
-                    var v2 = FileVersionInfo.GetVersionInfo(file1);
+                    version = destVersion.FileName;
+                    var sourceVersion = FileVersionInfo.GetVersionInfo(sourceFile);
 
-                    if (!AreFileContentsEqual(f1, f2, v1, v2))
+                    if (!IsUpToDate(destInfo, sourceInfo, destVersion, sourceVersion))
                     {
                         // The file is deleted first because File.Copy without overwrite throws
                         // when the target exists.
-                        File.Delete(file2);
-                        File.Copy(file1, file2);
+                        File.Delete(destFile);
+                        File.Copy(sourceFile, destFile);
                     }
                 }
                 return true;
@@ -239,12 +239,12 @@ namespace AnalysisApp.Services
             return Path.GetFullPath(path).StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }
 
-        public static bool AreFileContentsEqual(FileInfo fi1, FileInfo fi2, FileVersionInfo v1, FileVersionInfo v2)
+        public static bool IsUpToDate(FileInfo destInfo, FileInfo sourceInfo, FileVersionInfo destVersion, FileVersionInfo sourceVersion)
         {
             return
-                ((fi1.LastWriteTime >= fi2.LastWriteTime) &&
-                (v1.FileVersion == v2.FileVersion ||
-                new Version(v1.FileVersion) >= new Version(v2.FileVersion)));
+                ((destInfo.LastWriteTime >= sourceInfo.LastWriteTime) &&
+                (destVersion.FileVersion == sourceVersion.FileVersion ||
+                new Version(destVersion.FileVersion) >= new Version(sourceVersion.FileVersion)));
         }
 
         /// <summary>
@@ -259,7 +259,7 @@ namespace AnalysisApp.Services
                 var copied = 0;
                 for (var i = 0; i < analysis.Count(); i++)
                 {
-                    var index = analysis[i];
+                    var analyze = analysis[i];
                     var destFile = Path.Combine(mt4Path, @"templates\TemplateTMP.tpl");
                     // The first template has no number. Templates are numbered by copies made, not
                     // by index, so a skipped entry keeps file n matching line pair n in
@@ -270,10 +270,10 @@ namespace AnalysisApp.Services
                         File.Delete(destFile);
 
                     // A null entry stops the whole run after its target file was already deleted.
-                    if (index == null) return false;
+                    if (analyze == null) return false;
 
-                    var teamFolder = Path.Combine(Program.DefaultPath, index.CloudTeamId.ToString());
-                    var source = Path.Combine(Program.DefaultPath, index.CloudTeamId.ToString() + @"\" + index.TemplateFileName);
+                    var teamFolder = Path.Combine(Program.DefaultPath, analyze.CloudTeamId.ToString());
+                    var source = Path.Combine(Program.DefaultPath, analyze.CloudTeamId.ToString() + @"\" + analyze.TemplateFileName);
                     // Template names come from the server; a name that leaves the team folder,
                     // such as "..\x", is skipped.
                     if (!IsInsideFolder(teamFolder, source))
@@ -281,12 +281,12 @@ namespace AnalysisApp.Services
 
                     // The local copy is used when present; otherwise the template is downloaded
                     // first.
-                    if (File.Exists(source) || AnalysisApi.Download(index.CloudTeamId,index.TemplateFileName))
+                    if (File.Exists(source) || AnalysisApi.Download(analyze.CloudTeamId,analyze.TemplateFileName))
                     {
                         File.Copy(source, destFile);
                         copied++;
 
-                        content += string.Format("{0}\r\n{1}\r\n", index.Symbol, index.Period);
+                        content += string.Format("{0}\r\n{1}\r\n", analyze.Symbol, analyze.Period);
                     }
                 }
 

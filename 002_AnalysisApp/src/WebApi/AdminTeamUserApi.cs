@@ -23,8 +23,7 @@ namespace AnalysisApp.WebApi
         {
             string messageError = $"Lista Team'ów użytkownika nie została pobrana";
 
-            var isLogin = CookiesServices.CheckCookies();
-            if (isLogin == false)
+            if (!CookiesServices.CheckCookies())
             {
                 MessageBox.Show(messageError, "HTTP 401", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return null;
@@ -50,8 +49,7 @@ namespace AnalysisApp.WebApi
             RestRequest request = new RestRequest(Method.GET);
             request.AddCookie(AuthApi.AspNetCoreIdentityApplication, SettingsServices.Settings.Cookies);
 
-            var response = client.Execute(request);
-            return response;
+            return client.Execute(request);
         }
 
         #endregion
@@ -65,8 +63,7 @@ namespace AnalysisApp.WebApi
         {
             string messageError = $"Użytkownik nie został dodany do Teamu";
 
-            var isLogin = CookiesServices.CheckCookies();
-            if (isLogin == false)
+            if (!CookiesServices.CheckCookies())
             {
                 MessageBox.Show(messageError, "HTTP 401", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return null;
@@ -91,8 +88,7 @@ namespace AnalysisApp.WebApi
             request.RequestFormat = RestSharp.DataFormat.Json;
             request.JsonSerializer = new RestSharp.Serialization.Json.JsonSerializer();
             request.AddJsonBody(teamUserDto);
-            var response = client.Execute(request);
-            return response;
+            return client.Execute(request);
         }
 
         /// <summary>
@@ -103,8 +99,7 @@ namespace AnalysisApp.WebApi
         {
             string messageError = $"Użytkownik nie został dodany do Teamu";
 
-            var isLogin = CookiesServices.CheckCookies();
-            if (isLogin == false)
+            if (!CookiesServices.CheckCookies())
             {
                 MessageBox.Show(messageError, "HTTP 401", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
@@ -128,8 +123,7 @@ namespace AnalysisApp.WebApi
             client.Timeout = -1;
             RestRequest request = new RestRequest(Method.DELETE);
             request.AddCookie(AuthApi.AspNetCoreIdentityApplication, SettingsServices.Settings.Cookies);
-            var response = client.Execute(request);
-            return response;
+            return client.Execute(request);
         }
         #endregion
     }

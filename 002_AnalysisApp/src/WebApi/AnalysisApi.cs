@@ -34,8 +34,7 @@ namespace AnalysisApp.WebApi
         )
         {
             string messageError = $"Nowe analizy nie zostały pobrane";
-            var isLogin = CookiesServices.CheckCookies();
-            if (isLogin == false)
+            if (!CookiesServices.CheckCookies())
             {
                 System.Windows.Forms.MessageBox.Show(messageError, "HTTP 401", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 return null;
@@ -64,7 +63,7 @@ namespace AnalysisApp.WebApi
                     return Get(from, teamId);
                 unauthorizedCount = 0;
             }
-            else if (System.Convert.ToInt32(client.Response.StatusCode) == 0)
+            else if (client.Response.StatusCode == 0)
             {
                 // A status of 0 means no response arrived. Waiting 10 seconds gives the connection
                 // time to come back before the session is checked.
@@ -106,8 +105,7 @@ namespace AnalysisApp.WebApi
         {
             string messageError = $" Analiza nie została przesłana";
 
-            var isLogin = CookiesServices.CheckCookies();
-            if (isLogin == false)
+            if (!CookiesServices.CheckCookies())
             {
                 System.Windows.Forms.MessageBox.Show(messageError, "HTTP 401", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 return false;
@@ -135,8 +133,7 @@ namespace AnalysisApp.WebApi
         {
             string messageError = $"Analiza nie została przesłana";
 
-            var isLogin = CookiesServices.CheckCookies();
-            if (isLogin == false)
+            if (!CookiesServices.CheckCookies())
             {
                 System.Windows.Forms.MessageBox.Show(messageError, "HTTP 401", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 return false;

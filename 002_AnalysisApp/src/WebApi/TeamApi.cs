@@ -23,8 +23,7 @@ namespace AnalysisApp.WebApi
         {
             string messageError = $"Team nie został dodany.";
 
-            var isLogin = CookiesServices.CheckCookies();
-            if (isLogin == false)
+            if (!CookiesServices.CheckCookies())
             {
                 MessageBox.Show(messageError, "HTTP 401", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
@@ -80,8 +79,7 @@ namespace AnalysisApp.WebApi
 
             request.AddJsonBody(teamReq);
 
-            var response = client.Execute(request);
-            return response;
+            return client.Execute(request);
         }
         #endregion
 
@@ -94,8 +92,7 @@ namespace AnalysisApp.WebApi
         {
             string messageError = $"Team nie został dodany.";
 
-            var isLogin = CookiesServices.CheckCookies();
-            if (isLogin == false)
+            if (!CookiesServices.CheckCookies())
             {
                 MessageBox.Show(messageError, "HTTP 401", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
@@ -141,8 +138,7 @@ namespace AnalysisApp.WebApi
             request.AddCookie(AuthApi.AspNetCoreIdentityApplication, SettingsServices.Settings.Cookies);
             request.AddJsonBody(teamUser);
 
-            var response = client.Execute(request);
-            return response;
+            return client.Execute(request);
         }
         #endregion
 

@@ -24,8 +24,7 @@ namespace AnalysisApp.WebApi
 
             // Checked before any request, so a missing session shows the 401 box without a network
             // round trip.
-            var isLogin = CookiesServices.CheckCookies();
-            if (isLogin == false)
+            if (!CookiesServices.CheckCookies())
             {
                 MessageBox.Show(messageError, "HTTP 401", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return null;
@@ -52,8 +51,7 @@ namespace AnalysisApp.WebApi
             RestRequest request = new RestRequest(Method.GET);
             request.AddCookie(AuthApi.AspNetCoreIdentityApplication, SettingsServices.Settings.Cookies);
 
-            var response = client.Execute(request);
-            return response;
+            return client.Execute(request);
         }
         #endregion
         #region POST
@@ -65,8 +63,7 @@ namespace AnalysisApp.WebApi
         {
             string messageError = $"Użytkownik nie został dodany do Teamu";
 
-            var isLogin = CookiesServices.CheckCookies();
-            if (isLogin == false)
+            if (!CookiesServices.CheckCookies())
             {
                 MessageBox.Show(messageError, "HTTP 401", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
@@ -91,8 +88,7 @@ namespace AnalysisApp.WebApi
             request.RequestFormat = RestSharp.DataFormat.Json;
             request.JsonSerializer = new RestSharp.Serialization.Json.JsonSerializer();
             request.AddJsonBody(teamUserDto);
-            var response = client.Execute(request);
-            return response;
+            return client.Execute(request);
         }
         #endregion
     }

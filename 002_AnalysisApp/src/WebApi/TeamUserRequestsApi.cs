@@ -49,8 +49,7 @@ namespace AnalysisApp.WebApi
             // The session is carried only by this ASP.NET Core Identity cookie; every request in
             // this class sends it under the same name.
             request.AddCookie(".AspNetCore.Identity.Application", Services.SettingsServices.Settings.Cookies);
-            IRestResponse response = client.Execute(request);
-            return response;
+            return client.Execute(request);
         }
 
         /// <summary>
@@ -88,8 +87,7 @@ namespace AnalysisApp.WebApi
             client.Timeout = -1;
             var request = new RestRequest(Method.GET);
             request.AddCookie(".AspNetCore.Identity.Application", Services.SettingsServices.Settings.Cookies);
-            IRestResponse response = client.Execute(request);
-            return response;
+            return client.Execute(request);
         }
 
         /// <summary>
@@ -131,8 +129,7 @@ namespace AnalysisApp.WebApi
             // {"teamName":"A"}.
             var name = new { teamName };
             request.AddJsonBody(name);
-            IRestResponse response = client.Execute(request);
-            return response;
+            return client.Execute(request);
         }
 
         /// <summary>
@@ -172,8 +169,7 @@ namespace AnalysisApp.WebApi
             request.RequestFormat = DataFormat.Json;
             request.JsonSerializer = new RestSharp.Serialization.Json.JsonSerializer();
             request.AddJsonBody(teamUserDto);
-            IRestResponse response = client.Execute(request);
-            return response;
+            return client.Execute(request);
         }
     }
 }

@@ -55,8 +55,7 @@ namespace AnalysisApp.WebApi
             client.Timeout = -1;
             var request = new RestRequest(method);
             request.AddCookie(".AspNetCore.Identity.Application", Services.SettingsServices.Settings.Cookies);
-            IRestResponse response = client.Execute(request);
-            return response;
+            return client.Execute(request);
         }
     }
 }

@@ -48,7 +48,7 @@ namespace AnalysisApp.WebApi
             var request = new RestRequest(Method.GET);
             // The session is carried only by this ASP.NET Core Identity cookie; every request in
             // this class sends it under the same name.
-            request.AddCookie(".AspNetCore.Identity.Application", Services.SettingsServices.Settings.Cookies);
+            request.AddCookie(AuthApi.AspNetCoreIdentityApplication, Services.SettingsServices.Settings.Cookies);
             return client.Execute(request);
         }
 
@@ -86,7 +86,7 @@ namespace AnalysisApp.WebApi
             RestClient client = new RestClient(Program.Url + "/api/TeamUserRequests/0");
             client.Timeout = -1;
             var request = new RestRequest(Method.GET);
-            request.AddCookie(".AspNetCore.Identity.Application", Services.SettingsServices.Settings.Cookies);
+            request.AddCookie(AuthApi.AspNetCoreIdentityApplication, Services.SettingsServices.Settings.Cookies);
             return client.Execute(request);
         }
 
@@ -122,7 +122,7 @@ namespace AnalysisApp.WebApi
             RestClient client = new RestClient(Program.Url + "/api/TeamUserRequests/");
             client.Timeout = -1;
             var request = new RestRequest(Method.POST);
-            request.AddCookie(".AspNetCore.Identity.Application", Services.SettingsServices.Settings.Cookies);
+            request.AddCookie(AuthApi.AspNetCoreIdentityApplication, Services.SettingsServices.Settings.Cookies);
             request.RequestFormat = DataFormat.Json;
             request.JsonSerializer = new RestSharp.Serialization.Json.JsonSerializer();
             // An anonymous object, so the JSON body has one property named teamName, for example
@@ -165,7 +165,7 @@ namespace AnalysisApp.WebApi
             client.Timeout = -1;
             // This update is sent with POST, not PUT.
             var request = new RestRequest(Method.POST);
-            request.AddCookie(".AspNetCore.Identity.Application", Services.SettingsServices.Settings.Cookies);
+            request.AddCookie(AuthApi.AspNetCoreIdentityApplication, Services.SettingsServices.Settings.Cookies);
             request.RequestFormat = DataFormat.Json;
             request.JsonSerializer = new RestSharp.Serialization.Json.JsonSerializer();
             request.AddJsonBody(teamUserDto);

@@ -54,7 +54,7 @@ namespace AnalysisApp.WebApi
             RestClient client = new RestClient(Program.Url + "/api/" + action);
             client.Timeout = -1;
             var request = new RestRequest(method);
-            request.AddCookie(".AspNetCore.Identity.Application", Services.SettingsServices.Settings.Cookies);
+            request.AddCookie(AuthApi.AspNetCoreIdentityApplication, Services.SettingsServices.Settings.Cookies);
             return client.Execute(request);
         }
     }

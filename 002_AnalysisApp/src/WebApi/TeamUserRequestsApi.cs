@@ -66,7 +66,7 @@ namespace AnalysisApp.WebApi
                 return null;
             }
 
-            var response = GetRequests2();
+            var response = GetMyRequests();
             if (response.IsSuccessful)
             {
                 var deserialize = new RestSharp.Serialization.Json.JsonDeserializer();
@@ -79,7 +79,7 @@ namespace AnalysisApp.WebApi
             }
         }
 
-        private static IRestResponse GetRequests2()
+        private static IRestResponse GetMyRequests()
         {
             // The trailing 0 in the route is what separates this call from the unfiltered list in
             // GetRequests.

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using AnalysisApp.Entities;
 using AnalysisApp.Models;
 using TeamAnalysis.Models;
-using Analyze = TeamAnalysis.Models.AnalyzeDto;
 namespace AnalysisApp.Repositories
 {
     /// <summary>
@@ -30,7 +29,7 @@ namespace AnalysisApp.Repositories
         /// Returns true only when at least one new row was added and saved; a save error shows a
         /// message and returns false.
         /// </summary>
-        public async Task<bool> Save(List<Analyze> analysis)
+        public async Task<bool> Save(List<AnalyzeDto> analysis)
         {
             bool ifNew = false;
             foreach(var dto in analysis)
@@ -38,7 +37,7 @@ namespace AnalysisApp.Repositories
                 // dodaj jeżeli nie istnieje taka historia w bazie lokalnej
                 if (!await _context.Analysis.AnyAsync(r => r.AnalyzeId == dto.Id && r.CreateDate == dto.CreateDate && r.Nick == dto.Nick))
                 {
-                    var i = new Entities.Analyze()
+                    var analyze = new Entities.Analyze()
                     {
                         AnalyzeId = dto.Id,
                         AudioFileName = dto.AudioFileName,
@@ -56,7 +55,7 @@ namespace AnalysisApp.Repositories
                         Scenario = dto.Scenario,
                         CorrectionAmount = dto.CorrectionAmount
                     };
-                    _context.Analysis.Add(i);
+                    _context.Analysis.Add(analyze);
                     ifNew = true;
                 }
             }

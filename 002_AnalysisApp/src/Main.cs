@@ -46,8 +46,7 @@ namespace AnalysisApp
         System.IO.Directory.CreateDirectory(Main.DefaultPath);
       }
       // A new GUID per send keeps files from separate sends apart.
-      string _filename = Guid.NewGuid().ToString();
-      Main.DefaultFilePath = System.IO.Path.Combine(Main.DefaultPath, _filename);
+      Main.DefaultFilePath = System.IO.Path.Combine(Main.DefaultPath, Guid.NewGuid().ToString());
       // May be null when both capture attempts failed.
       analize.ImageFile = ScreenCapture.CaptureAnalysis();
 
@@ -86,15 +85,14 @@ namespace AnalysisApp
 
       try
       {
-        // A teamId of 0 means the configured default team.
-        int _teamId = teamId == 0 ? SettingsServices.Settings.DefaultTeam : teamId;
         WebApi.AnalysisApi.Create(new TeamAnalysis.Models.AnalizeSendDto()
         {
           Symbol = symbol,
           Period = period,
           ImageFile = imgFile,
           Note = note,
-          TeamId = _teamId
+          // A teamId of 0 means the configured default team.
+          TeamId = teamId == 0 ? SettingsServices.Settings.DefaultTeam : teamId
         });
       }
       catch (Exception ex)

@@ -117,8 +117,8 @@ namespace AnalysisApp
                     if (latestAnalysis != null && latestAnalysis.Count > 19)
                     {
 
-                        int _id = latestAnalysis[19].Id;
-                        List<Analyze> records = appDbContext.Analysis.Where(x => x.Id < _id).ToList();
+                        int oldestKeptId = latestAnalysis[19].Id;
+                        List<Analyze> records = appDbContext.Analysis.Where(x => x.Id < oldestKeptId).ToList();
                         appDbContext.Analysis.RemoveRange(records);
                         appDbContext.SaveChanges();
                     }

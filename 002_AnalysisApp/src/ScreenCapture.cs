@@ -67,9 +67,9 @@ namespace AnalysisApp
 
       Bitmap bmp = new Bitmap(screen.Width, screen.Height);
 
-      using (Graphics _gp = Graphics.FromImage(bmp))
+      using (Graphics graphics = Graphics.FromImage(bmp))
       {
-        _gp.CopyFromScreen(new Point(screen.Left, screen.Top), Point.Empty, screen.Size);
+        graphics.CopyFromScreen(new Point(screen.Left, screen.Top), Point.Empty, screen.Size);
       }
 
       // return the image 
@@ -103,7 +103,7 @@ namespace AnalysisApp
     public static FileInfo CaptureAnalysis()
     {
       FileInfo imageFile = new FileInfo(Main.DefaultFilePath + ".jpg");
-      Exception _retry = null;
+      Exception firstError = null;
 
       try
       {
@@ -117,11 +117,11 @@ namespace AnalysisApp
       }
       catch (Exception ex)
       {
-        _retry = ex;
+        firstError = ex;
         MessageBox.Show(ex.Message);
       }
 
-      if (_retry != null)
+      if (firstError != null)
       {
         try
         {
@@ -131,7 +131,7 @@ namespace AnalysisApp
         }
         catch (Exception ex)
         {
-          MessageBox.Show(_retry.Message + "\r\n" + ex.Message);
+          MessageBox.Show(firstError.Message + "\r\n" + ex.Message);
         }
       }
       return null;

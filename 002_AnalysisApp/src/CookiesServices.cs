@@ -1,7 +1,6 @@
 using AnalysisApp.Models;
 using AnalysisApp.Services;
 using System;
-using TeamAnalysis.Client;
 
 namespace AnalysisApp
 {
@@ -20,7 +19,6 @@ namespace AnalysisApp
       }
       else if (settings.Cookies_Expires < DateTime.Now && settings.Cookies_Expires != new DateTime(1, 1, 1))
       {
-        AuthClient auth = new AuthClient();
         return AuthServices.LogIn();
       }
       return true;

@@ -16,8 +16,7 @@ namespace AnalysisApp.Services
             var authClient = new AuthClient();
             // A session still accepted for the saved cookies skips both the stored credentials and
             // the dialog.
-            var result1 = authClient.IsLogin(SettingsServices.Settings.Cookies);
-            if (result1)
+            if (authClient.IsLogin(SettingsServices.Settings.Cookies))
                 return true;
 
             // With no saved user name or hash there is nothing to retry, so the user is asked to

@@ -99,7 +99,7 @@ namespace AnalysisApp
         // Status holds an ARGB colour; 0 means no colour and shows as transparent.
         if (currentAnalyze.Status != 0)
         {
-          pictureBox1.BackColor = Color.FromArgb((int)currentAnalyze.Status);
+          pictureBox1.BackColor = Color.FromArgb(currentAnalyze.Status);
         }
         else
         {
@@ -156,7 +156,7 @@ namespace AnalysisApp
           llLastAnalize.Text = last.CreateDate.ToShortDateString() + "    " + last.CreateDate.ToString("HH:mm") + "    " + last.Symbol;
           if (currentAnalyze.Status != 0)
           {
-            pictureBox1.BackColor = Color.FromArgb((int)currentAnalyze.Status);
+            pictureBox1.BackColor = Color.FromArgb(currentAnalyze.Status);
           }
           else
           {

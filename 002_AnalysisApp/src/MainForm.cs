@@ -239,16 +239,16 @@ namespace AnalysisApp
 
     private void AutoUpdaterStart()
     {
-      System.Timers.Timer someTimer = new System.Timers.Timer();
+      System.Timers.Timer updateTimer = new System.Timers.Timer();
       // 3 × 3,600,000 ms = 3 hours. The first update check happens only after that.
       // SynchronizingObject raises Elapsed on the UI thread.
-      someTimer.Interval = 3 * 3600000;
-      someTimer.SynchronizingObject = this;
-      someTimer.Elapsed += (a, b) =>
+      updateTimer.Interval = 3 * 3600000;
+      updateTimer.SynchronizingObject = this;
+      updateTimer.Elapsed += (a, b) =>
       {
         AutoUpdaterDotNET.AutoUpdater.Start(Program.AutoUpdaterUrl);
       };
-      someTimer.Start();
+      updateTimer.Start();
     }
 
     private void MainForm_Shown(object sender, EventArgs e)

@@ -56,7 +56,7 @@ namespace AnalysisApp.Services
                 // The menu is kept in the field only on this branch; on the file branch the field
                 // stays null.
                 this.cmsSzukaj = cmsSzukaj;
-                foreach (var y in list) cmsSzukaj.Items.Add(y);
+                foreach (var note in list) cmsSzukaj.Items.Add(note);
             }
         }
     }

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
 using Microsoft.Win32;
 using System.Windows.Forms;
@@ -34,12 +33,11 @@ namespace AnalysisApp.Services
         {
             try
             {
-                var executablePath = Process.GetCurrentProcess().MainModule.FileName;
                 // The Run entry points at PTS.exe in the application folder, not at the running
-                // module path read above.
-                string thisMoudle = AppDomain.CurrentDomain.BaseDirectory + "PTS.exe";
+                // module's path.
+                string exePath = AppDomain.CurrentDomain.BaseDirectory + "PTS.exe";
                 using (var key = Registry.CurrentUser.CreateSubKey(RUN_LOCATION))
-                    key.SetValue(VALUE_NAME, thisMoudle);
+                    key.SetValue(VALUE_NAME, exePath);
             }
             catch (Exception e)
             {

@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel.Design.Serialization;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
@@ -26,8 +25,8 @@ namespace Analysis.mt4
         /// </summary>
         private static string SendAnalysisExe()
         {
-            var path1 = Path.Combine(DefaultPath, "path");
-            if (!File.Exists(path1))
+            var pathFile = Path.Combine(DefaultPath, "path");
+            if (!File.Exists(pathFile))
             {
                 MessageBox.Show("Przed rozpoczęciem pracy należy skonfigurować program PTS", "(ERROR 1)");
             }
@@ -36,7 +35,7 @@ namespace Analysis.mt4
                 try
                 {
                     string path = "";
-                    using (StreamReader sr = new StreamReader(path1))
+                    using (StreamReader sr = new StreamReader(pathFile))
                     {
                         // The whole file content is used as the path, with no trimming, so a
                         // trailing newline makes File.Exists fail.

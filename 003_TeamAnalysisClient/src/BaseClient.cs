@@ -49,8 +49,7 @@ namespace TeamAnalysis.Client
     }
     public bool ReLogin()
     {
-      AuthClient ac = new AuthClient();
-      return ac.LogIn(UserData.Username, UserData.Password);
+      return new AuthClient().LogIn(UserData.Username, UserData.Password);
       
     }
 

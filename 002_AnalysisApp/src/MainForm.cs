@@ -67,7 +67,7 @@ namespace AnalysisApp
       timer1.Interval = 100;
     }
 
-    private void Form1_Load(object sender, EventArgs e)
+    private void MainForm_Load(object sender, EventArgs e)
     {
       // Width and Height are read while the form is still maximized from the constructor, so the
       // bar is placed relative to the maximized size, 35 px above its bottom.
@@ -114,7 +114,7 @@ namespace AnalysisApp
       Main.SendAnalysis("", 0, "", 0);
     }
 
-    private void Form1_MouseDown(object sender, MouseEventArgs e)
+    private void MainForm_MouseDown(object sender, MouseEventArgs e)
     {
       if (e.Button == MouseButtons.Left)
       {
@@ -128,7 +128,7 @@ namespace AnalysisApp
       Close();
     }
 
-    private void linkLabel1_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+    private void llLastAnalize_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
     {
       this.BackColor = Color.FromArgb(68, 151, 0);
       AnalisisForm form = new AnalisisForm(Location, null);
@@ -295,7 +295,7 @@ namespace AnalysisApp
       this.llLastAnalize.TabIndex = 2;
       this.llLastAnalize.TabStop = true;
       this.llLastAnalize.Text = "____-__-__    __:__    _____";
-      this.llLastAnalize.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabel1_LinkClicked);
+      this.llLastAnalize.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.llLastAnalize_LinkClicked);
       this.llLastAnalize.MouseLeave += new System.EventHandler(this.llLastAnalize_MouseLeave);
       this.llLastAnalize.MouseHover += new System.EventHandler(this.llLastAnalize_MouseHover);
       // 
@@ -308,7 +308,7 @@ namespace AnalysisApp
       this.pictureBox1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
       this.pictureBox1.TabIndex = 3;
       this.pictureBox1.TabStop = false;
-      this.pictureBox1.MouseDown += new System.Windows.Forms.MouseEventHandler(this.Form1_MouseDown);
+      this.pictureBox1.MouseDown += new System.Windows.Forms.MouseEventHandler(this.MainForm_MouseDown);
       // 
       // timer1
       // 
@@ -362,9 +362,9 @@ namespace AnalysisApp
       this.ShowInTaskbar = false;
       this.Text = "Form1";
       this.TopMost = true;
-      this.Load += new System.EventHandler(this.Form1_Load);
+      this.Load += new System.EventHandler(this.MainForm_Load);
       this.Shown += new System.EventHandler(this.MainForm_Shown);
-      this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.Form1_MouseDown);
+      this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.MainForm_MouseDown);
       ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
       ((System.ComponentModel.ISupportInitialize)(this.btnConfig)).EndInit();
       ((System.ComponentModel.ISupportInitialize)(this.btnClose)).EndInit();
